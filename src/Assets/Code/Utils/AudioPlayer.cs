@@ -1,0 +1,32 @@
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Extensions;
+using Smooth.Pools;
+using UnityEngine;
+
+namespace Assets.Code.Utils {
+    public class AudioPlayer {
+        private static AudioPlayer instance;
+        public static void init(AudioPlayer player) { instance = player; }
+
+        public static void play(Audio audio) { instance.playAudio(audio); }
+        public static void play(AudioWithFade audio, float duration) { instance.playAudio(audio, duration); }
+
+        private Pool<AudioBinding> pool;
+
+        public AudioPlayer(AudioBinding binding) {
+            pool = new Pool<AudioBinding>(
+                () => Object.Instantiate(binding).tap(a => a.release = pool.Release),
+                a => a.reset()
+            );
+        }
+
+        public void playAudio(Audio audio) {
+            if (!Settings.soundsEnabled.value) return;
+            if (audio.clip != null) pool.Borrow().play(audio);
+        }
+
+        public void playAudio(AudioWithFade audio, float duration) {
+            if (audio.clip != null) pool.Borrow().play(audio, duration);
+        }
+    }
+}
