@@ -1,5 +1,6 @@
 /*
- * Void Act delegates for up to three parameters and a parameterless Fn, declared in System.
+ * Void Act delegates for up to three parameters and Fn delegates returning R for up to three
+ * parameters, declared in System.
  */
 namespace System {
   public delegate void Act();
@@ -7,4 +8,7 @@ namespace System {
   public delegate void Act<in P1, in P2>(P1 p1, P2 p2);
   public delegate void Act<in P1, in P2, in P3>(P1 p1, P2 p2, P3 p3);
   public delegate R Fn<out R>();
+  public delegate R Fn<in P1, out R>(P1 p1);
+  public delegate R Fn<in P1, in P2, out R>(P1 p1, P2 p2);
+  public delegate R Fn<in P1, in P2, in P3, out R>(P1 p1, P2 p2, P3 p3);
 }
