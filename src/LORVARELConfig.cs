@@ -1,11 +1,15 @@
+/*
+ * Setting (environment variable):
+ *   OBROVIA_GEO_URL  the one geocoding URL (e.g. http://127.0.0.1:8000/geo); unset: the URLs below.
+ */
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using com.beltelor.GoogleAnalytics;
 using com.beltelor.ObroVia.AdNetworks;
-using com.beltelor.ObroVia.AdNetworks.InMobiBridge;
+using static com.beltelor.ObroVia.AdNetworks.InMobiBridge;
 using com.beltelor.ObroVia.Config;
-using com.beltelor.ObroVia.Config.AdsEnabledWhen;
+using static com.beltelor.ObroVia.Config.AdsEnabledWhen;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Configuration;
 using com.beltelor.LORVARELLib.Data;
@@ -26,6 +30,7 @@ public class LORVARELConfig {
   public const int version = 20;
 
   static readonly string[] geocodingUrls =
+    Environment.GetEnvironmentVariable("OBROVIA_GEO_URL") is string geoUrl ? new[] { geoUrl } :
     F.arrayFill(3, idx => String.Format("http://{0}.geo.example/csv", idx+1));
 
   const float geocodingTimeoutS = 10;

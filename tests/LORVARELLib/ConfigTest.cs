@@ -29,7 +29,7 @@ public class ConfigTest {
   [Fact]
   public void wrongTypesAndBadJsonAreErrors() {
     Assert.Contains("game.show", Assert.Throws<Config.ConfigContentError>(() => cfg.getInt("game.show")).Message);
-    Assert.Throws<Config.ConfigContentError>(() => cfg.optString("game.delay"));
+    Assert.Equal(F.none<string>(), cfg.optString("game.delay"));
     Assert.Throws<Config.ConfigContentError>(() => cfg.getStringList("game.sub"));
     Assert.Throws<Config.ConfigContentError>(() => Config.parseJson("{\"a\": ", "bad"));
   }

@@ -1,4 +1,3 @@
-using System;
 using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
 using com.beltelor.LORVARELLib.Reactive;

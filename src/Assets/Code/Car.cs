@@ -8,9 +8,7 @@ using Assets.Code.Models;
 using com.beltelor.LORVARELLib.Reactive;
 using DG.Tweening;
 using Assets.Code.Screens;
-using Assets.Code.Screens.HUD;
 using System.Xml.Serialization;
-using Assets.Code.Monkey;
 using Assets.Code.Utils;
 
 namespace Assets.Code {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ferr2DT_PathTerrain = global::Ferr2DT_PathTerrain;
 using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELLib.Extensions;
 using Assets.Code.Models;

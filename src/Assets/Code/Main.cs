@@ -7,7 +7,6 @@ using Assets.Code.Screens;
 using Assets.Code.Utils;
 using com.beltelor.ObroVia;
 using com.beltelor.ObroVia.AdNetworks;
-using com.beltelor.ObroVia.Analytics;
 using com.beltelor.ObroVia.Config;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
@@ -728,7 +727,7 @@ namespace Assets.Code {
 														var day = qty % 100;
 														qty = qty / 100;
 														var month = qty;
-														expireData = new DateTime(month, day, hour, minute, 0, 0);
+														expireData = new DateTime(DateTime.Now.Year, month, day, hour, minute, 0);
 												} else if (qty == 777) {
 														// UNLOCK PERMANENTLY.
 														world.unlockPermanently();

@@ -104,7 +104,7 @@ namespace Assets.Code {
     }
 
     void tickTimer() {
-      var s = Mathf.CeilToInt(world.tempUnlockTime - UnityEngine.Time.time);
+      var s = Mathf.CeilToInt((float) (world.tempUnlockTime - UnityEngine.Time.time));
 
       var secs = s % 60;
       s /= 60;

@@ -1,4 +1,3 @@
-using Assets.Code.Functional;
 using Assets.Code.Screens;
 using Assets.Code.Spine;
 using com.beltelor.LORVARELLib.Components;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Code.Functional;
 using Assets.Code.Screens;
 using Assets.Code.Spine;
 using com.beltelor.LORVARELLib.Extensions;

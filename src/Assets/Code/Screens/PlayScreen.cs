@@ -238,7 +238,7 @@ namespace Assets.Code.Screens {
         defaultUIParent.SetActive(customUI.keepDefaultButton);
       }
       
-      car.init(playing: true);
+      car.init(realPlayer: true);
 
       startPos.SetActive(false);
 

@@ -10,7 +10,6 @@ using com.beltelor.LORVARELLib.Reactive;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Code.Constant;
 using Assets.Code.Pony;
 using Spine.Unity;
 
@@ -71,7 +70,7 @@ namespace Assets.Code.Screens {
       public float iconScale = 1;
     }
 
-    public IObservable<Unit> onLockedItemClick;
+    public com.beltelor.LORVARELLib.Reactive.IObservable<Unit> onLockedItemClick;
 
     private List<List<ItemWithColor>> allTabItems = new List<List<ItemWithColor>>();
 
@@ -147,7 +146,7 @@ namespace Assets.Code.Screens {
             button.setEquipped(equipped);
             var type = PonyItemButton.LockType.UNLOCKED;
             if(!unlockedAll.value && !equipped && !unlockables.isUnlocked(new PonyItemData(item))) {
-              type = hasIncentivized ? PonyItemButton.LockType.INCENTIVIZED : PonyItemButton.LockType.PREMIUM;
+              type = hasIncentivized ? PonyItemButton.LockType.GET_FREE : PonyItemButton.LockType.GET_PREMIUM;
             }
             button.setLockType(type);
           }

@@ -1,5 +1,5 @@
 using com.beltelor.ObroVia;
-using com.beltelor.ObroVia.TLPIAB;
+using static com.beltelor.ObroVia.TLPIAB;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Functional;

@@ -4,7 +4,6 @@
  */
 using System;
 using System.Collections.Generic;
-using com.beltelor.LORVARELLib.Debug;
 using UnityEngine;
 
 namespace Assets.Code.Utils {

@@ -2,7 +2,6 @@
  * Each physics step, pushes the squared velocity change since the previous step to collisionForce.
  * This happens on every step touching layer 18 and on the step after a contact begins.
  */
-using com.beltelor.LORVARELLib.Debug;
 using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 

@@ -243,7 +243,7 @@ namespace com.beltelor.ObroVia {
     }
     #endregion
 
-    static void disableGameSound(IObservable<bool> disabledObs) {
+    static void disableGameSound(LORVARELLib.Reactive.IObservable<bool> disabledObs) {
       var coroutineData = F.none<Tpl<float, Coroutine>>();
       disabledObs.subscribe(disabled => {
         if (Log.isDebug) Log.rdebug($"Disable Game Sound change: {nameof(disabled)}={disabled}");
@@ -268,7 +268,7 @@ namespace com.beltelor.ObroVia {
       AudioListener.volume = targetLevel;
     }
 
-    static void disableUIInput(IObservable<Option<BlockUI>> disabledObs) {
+    static void disableUIInput(LORVARELLib.Reactive.IObservable<Option<BlockUI>> disabledObs) {
       var blockUI = UnityEngine.Object.Instantiate(
         Resources.Load<ObroViaBlockUI>("ObroVia BlockUI")
       );

@@ -1,7 +1,7 @@
 /*
  * Configuration read from JSON by dotted paths ("game.start-screen.rate-us-enabled"). get* throw a
  * ConfigContentError naming the full path when the key is missing or has another type; opt* give
- * none when the key is missing (or null) and throw on another type.
+ * none when the key is missing (or null) or has another type, so a key may be read in two forms.
  */
 using System;
 using System.Collections.Generic;
@@ -80,10 +80,11 @@ namespace com.beltelor.LORVARELLib.Configuration {
       new ConfigContentError($"Config key '{path(key)}' should be {expected}, but is {e.ValueKind}: {e.GetRawText()}");
 
     Option<A> opt<A>(string key, string expected, Fn<JsonElement, Option<A>> parse) =>
-      lookup(key).map(e => parse(e).getOrElse(() => throw wrongType(key, expected, e)));
+      lookup(key).flatMap(e => parse(e));
 
     A get<A>(string key, string expected, Fn<JsonElement, Option<A>> parse) =>
-      opt(key, expected, parse).getOrElse(() => throw new ConfigContentError($"Config key '{path(key)}' is missing"));
+      lookup(key).map(e => parse(e).getOrElse(() => throw wrongType(key, expected, e)))
+        .getOrElse(() => throw new ConfigContentError($"Config key '{path(key)}' is missing"));
 
     static Option<string> str(JsonElement e) =>
       e.ValueKind == JsonValueKind.String ? F.some(e.GetString()) : F.none<string>();

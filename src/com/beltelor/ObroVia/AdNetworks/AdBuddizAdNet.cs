@@ -1,3 +1,4 @@
+using System;
 using com.beltelor.ObroVia.Config;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
 using com.beltelor.LORVARELLib.Concurrent;
@@ -52,14 +53,14 @@ namespace com.beltelor.ObroVia.AdNetworks {
 
         return createData(F.unit);
       },
-      createBanner: null,
-      createInterstitial: _ => {
+      setupBanners: null,
+      setupInterstitials: _ => {
         AdBuddizBinding.CacheAds();
 
         return new InterstitialFns(
           AdNetwork.AdBuddiz,
-          refreshFn: () => { },
-          showFn: () => {
+          refresh: () => { },
+          show: () => {
             if (AdBuddizBinding.IsReadyToShowAd()) {
               AdBuddizBinding.ShowAd();
               return Future.successful(true);
@@ -69,7 +70,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
           }
         );
       },
-      createIncentivized: _ => {
+      setupIncentivized: _ => {
         var hasAd = RxRef.a(false);
         AdBuddizRewardedVideoManager.didFetch += () => hasAd.value = true;
 
@@ -90,7 +91,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
         return new IncentivizedFns(
           NETWORK,
           hasAd,
-          showFn: () => {
+          show: () => {
             var f = new FutureImpl<bool>("AdBuddiz incentivized");
             futureOpt = f.some();
             AdBuddizBinding.RewardedVideo.Show();
@@ -99,7 +100,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
           }
         );
       },
-      createOfferwall: null
+      setupOfferwall: null
     );
   }
 }

@@ -32,8 +32,8 @@ namespace com.beltelor.ObroVia.AdNetworks {
 
         return createData(F.unit);
       },
-      createBanner: null,
-      createInterstitial: _ => {
+      setupBanners: null,
+      setupInterstitials: _ => {
         var isAvailable = false;
         AdColony.OnAdAvailabilityChange += (available, __) => {
           isAvailable = available;
@@ -41,15 +41,15 @@ namespace com.beltelor.ObroVia.AdNetworks {
 
         return new InterstitialFns(
           AdNetwork.AdColony,
-          refreshFn: () => { },
-          showFn: () => {
+          refresh: () => { },
+          show: () => {
             if (isAvailable) AdColony.ShowVideoAd();
             return Future.successful(isAvailable);
           }
         );
       },
-      createIncentivized: null,
-      createOfferwall: null
+      setupIncentivized: null,
+      setupOfferwall: null
     );
   }
 }

@@ -57,30 +57,30 @@ namespace com.beltelor.ObroVia.AdNetworks {
 
         return createData(data);
       },
-      createBanner: (d, type) => {
+      setupBanners: (d, type) => {
         var size = getBannerSize(type);
         var position = getBannerPosition(type);
 
         return new BannerFns(
           AdNetwork.AdMob,
-          showFn: () => {
+          show: () => {
             if (Logger.Log.isDebug) Logger.Log.rdebug($"Showing admob banner [size:{size}] [position:{position}] [id:{d.bannerId}]");
             Prime31.AdMob.createBanner(d.bannerId, d.bannerId, size, position);
             return true;
           },
-          hideFn: Prime31.AdMob.destroyBanner
+          hide: Prime31.AdMob.destroyBanner
         );
       },
-      createInterstitial: d => {
+      setupInterstitials: d => {
         return new InterstitialFns(
           AdNetwork.AdMob,
-          refreshFn: () => {
+          refresh: () => {
             if (Logger.Log.isDebug) Logger.Log.rdebug($"Requesting admob interstitial: {d.interstitialId}");
             if (Prime31.AdMob.isInterstitalReady()) {
               if (Logger.Log.isDebug) Logger.Log.rdebug("Admob interstitial is already loaded");
             } else Prime31.AdMob.requestInterstital(d.interstitialId, d.interstitialId);
           },
-          showFn: () => {
+          show: () => {
             if (Prime31.AdMob.isInterstitalReady()) {
               Prime31.AdMob.displayInterstital();
               return Future.successful(true);
@@ -90,8 +90,8 @@ namespace com.beltelor.ObroVia.AdNetworks {
           }
         );
       },
-      createIncentivized: null,
-      createOfferwall: null
+      setupIncentivized: null,
+      setupOfferwall: null
     );
 
     static Prime31.AdMobBanner getBannerSize(BannerCfg.Type type) {

@@ -153,12 +153,12 @@ namespace com.beltelor.ObroVia.AdNetworks {
         ) {
             return new BannerFns(
                 NETWORK,
-                showBannerFn: () => {
+                show: () => {
                     var result = getBannerLoaded();
                     if (result) banner.setVisibility(true);
                     return result;
                 },
-                hideBannerFn: () => banner.setVisibility(false)
+                hide: () => banner.setVisibility(false)
             );
         }
 
@@ -167,10 +167,10 @@ namespace com.beltelor.ObroVia.AdNetworks {
         ) {
             return new InterstitialFns(
                 NETWORK,
-                refreshInterstitialFn: () => {
+                refresh: () => {
                     if (!interstitial.ready) interstitial.load();
                 },
-                showInterstitialFn: () => {
+                show: () => {
                     if (interstitial.ready) {
                         interstitial.show();
                         interstitial.load();

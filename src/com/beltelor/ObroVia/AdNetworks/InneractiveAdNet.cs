@@ -8,7 +8,6 @@
  */
 using System;
 using com.beltelor.ObroVia.Config;
-using com.beltelor.ObroVia.ConfigSchema;
 using com.beltelor.LORVARELLib.Android;
 using com.beltelor.LORVARELLib.Android.Ads;
 using com.beltelor.LORVARELLib.Components.DebugConsole;

@@ -13,7 +13,6 @@ using com.beltelor.LORVARELLib.Android.Ads;
 using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
 using static com.beltelor.LORVARELLib.Android.Droid;
-using static com.beltelor.LORVARELLib.Functional.Option;
 using Object = System.Object;
 
 namespace com.beltelor.ObroVia.AdNetworks {

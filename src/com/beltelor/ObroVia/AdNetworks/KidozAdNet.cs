@@ -7,7 +7,6 @@
  * is created only on first use.
  */
 using com.beltelor.ObroVia.Config;
-using com.beltelor.ObroVia.ConfigSchema;
 using com.beltelor.LORVARELLib.Android.Ads;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
 using com.beltelor.LORVARELLib.Concurrent;
@@ -86,7 +85,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
             new FactoryData(cfg, disableUiAndSound), 
             new AdNetworkSignals(
               disableUiInput: disableUiAndSound, 
-              disableSoundDueToAd: disableUiAndSound
+              disableGameSound: disableUiAndSound
             )
           );
         },
@@ -116,8 +115,8 @@ namespace com.beltelor.ObroVia.AdNetworks {
 
               return new SdkHandledOfferwallFns(
                 NETWORK,
-                showFn: () => setSdkButtonState(view, true),
-                hideFn: () => {
+                enable: () => setSdkButtonState(view, true),
+                disable: () => {
                   // The flag is cleared directly after collapsing and hiding, so input and sound
                   // are restored even when no panelCollapse event follows.
                   collapsePanelView();

@@ -104,8 +104,8 @@ namespace com.beltelor.ObroVia.AdNetworks {
             }
           );
         },
-        createIncentivized: null,
-        createOfferwall: null
+        setupIncentivized: null,
+        setupOfferwall: null
       );
 
     static void createBanner(BannerCfg.Type type, MoPubCfg data) {

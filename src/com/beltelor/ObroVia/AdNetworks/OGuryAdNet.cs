@@ -39,8 +39,8 @@ namespace com.beltelor.ObroVia.AdNetworks {
             new FactoryData(config.ogury, listener)
           );
         },
-        createBanner: null,
-        createInterstitial: data => new InterstitialFns(
+        setupBanners: null,
+        setupInterstitials: data => new InterstitialFns(
           NETWORK,
           () => {},
           () => {
@@ -63,8 +63,8 @@ namespace com.beltelor.ObroVia.AdNetworks {
             return future;
           }
         ),
-        createIncentivized: null,
-        createOfferwall: null
+        setupIncentivized: null,
+        setupOfferwall: null
       );
 
     public static void showInterstitial(WPresage.IADHandler listener) {

@@ -19,6 +19,8 @@ namespace com.beltelor.ObroVia.AdNetworks {
         config => {
           RevMob.Active = true;
           var revmob = RevMob.Start(null);
+          var callbacksGO = new GameObject("revmob callbacks");
+          UnityEngine.Object.DontDestroyOnLoad(callbacksGO);
           var callbacks = callbacksGO.AddComponent<RevMobCallbacks>();
           revmob.SetListener(callbacks);
           
@@ -40,7 +42,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
             config.revmob, revmob, callbacks
           ));
         },
-        createBanner: (data, type) => {
+        setupBanners: (data, type) => {
           var rect = rectSolver(type, data.config);
           var pos = convert(type);
 
@@ -55,7 +57,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
             }
           );
         },
-        createInterstitial: data => {
+        setupInterstitials: data => {
           var interstitialReady = false;
           data.callbacks.interstitialReceived
             .subscribe(_ => interstitialReady = true);
@@ -80,7 +82,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
             )
           );
         },
-        createIncentivized: data => {
+        setupIncentivized: data => {
           var hasRewarded = RxRef.a(false);
           data.callbacks.incentivizedReceived
             .subscribe(_ => hasRewarded.value = true);
@@ -102,7 +104,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
             }
           );
         },
-        createOfferwall: null
+        setupOfferwall: null
       );
 
     internal struct RevMobFactoryData {

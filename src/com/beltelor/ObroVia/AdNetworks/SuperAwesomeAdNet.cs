@@ -21,11 +21,11 @@ namespace com.beltelor.ObroVia.AdNetworks {
           var bannerF = createBanner(NETWORK, type, cfg);
           return new BannerFns(
             NETWORK,
-            showBanner: () => bannerF.pureValue.flatten().fold(false, banner => {
+            show: () => bannerF.pureValue.flatten().fold(false, banner => {
               banner.play();
               return true;
             }),
-            hideBanner: () => bannerF.pureValue.flatten().each(b => b.close())
+            hide: () => bannerF.pureValue.flatten().each(b => b.close())
           );
         },
         cfg => {
@@ -34,8 +34,8 @@ namespace com.beltelor.ObroVia.AdNetworks {
             ad => ad.play()
           );
         },
-        incentivizedFnsCreator: null,
-        offerwallCreator: null
+        setupIncentivized: null,
+        setupOfferwall: null
       );
   }
 
@@ -47,13 +47,13 @@ namespace com.beltelor.ObroVia.AdNetworks {
         NETWORK, 
         new []{ RuntimePlatform.Android }, 
         config => createData(config.superAwesome),
-        createBannerFns: null,
-        createInterstitialFns: data => 
+        setupBanners: null,
+        setupInterstitials: data => 
           createInterstitialFns(NETWORK,
             () => createVideo(NETWORK, data),
             ad => ad.play()),
-        incentivizedFnsCreator: null,
-        offerwallCreator: null
+        setupIncentivized: null,
+        setupOfferwall: null
       );
   }
 

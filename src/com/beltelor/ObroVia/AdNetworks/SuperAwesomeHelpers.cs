@@ -1,6 +1,5 @@
 using System;
 using com.beltelor.ObroVia.Config;
-using com.beltelor.LORVARELLib.Auxiliary;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Extensions;

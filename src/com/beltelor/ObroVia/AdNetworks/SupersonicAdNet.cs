@@ -1,7 +1,5 @@
-using System;
 using System.Linq;
 using com.beltelor.ObroVia.Config;
-using com.beltelor.ObroVia.TheWall;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
 using com.beltelor.LORVARELLib.Data;
@@ -54,13 +52,13 @@ namespace com.beltelor.ObroVia.AdNetworks {
         NETWORK, 
         new []{ RuntimePlatform.Android },
         config => createData(new SupersonicFactoryData(config.supersonic)),
-        createBannerFns: null,
-        createInterstitialFns: data => {
+        setupBanners: null,
+        setupInterstitials: data => {
           SupersonicAdNetHelpers.initializeInterstitials.run(data.cfg.appKey);
           return new InterstitialFns(
             NETWORK,
-            refreshInterstitial: () => { },
-            showInterstitial: () => {
+            refresh: () => { },
+            show: () => {
               if (Supersonic.Agent.isInterstitialAdAvailable()) {
                 Supersonic.Agent.showInterstitial();
                 return Future.successful(true);
@@ -69,7 +67,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
             }
           );
         },
-        incentivizedFnsCreator: data => {
+        setupIncentivized: data => {
           SupersonicAdNetHelpers.initializeRewardedVideo.run(data.cfg.appKey);
           var hasAd = RxRef.a(false);
           SupersonicEvents.onVideoAvailabilityChangedEvent += 
@@ -84,7 +82,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
           return new IncentivizedFns(
             NETWORK,
             hasAd,
-            showIncentivized: () => {
+            show: () => {
               if (Supersonic.Agent.isRewardedVideoAvailable()) {
                 var f = new FutureImpl<bool>("SupersonicIncentivized");
                 incentivizedVideoWatched = F.some(f);
@@ -95,7 +93,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
             }
           );
         },
-        offerwallCreator: null
+        setupOfferwall: null
       );
   }
 
@@ -110,13 +108,13 @@ namespace com.beltelor.ObroVia.AdNetworks {
           SupersonicAdNetHelpers.startAgent.getM();
           return createData(new SupersonicFactoryData(config.supersonic));
         },
-        createBannerFns: null,
-        createInterstitialFns: data => {
+        setupBanners: null,
+        setupInterstitials: data => {
           SupersonicAdNetHelpers.initializeRewardedVideo.run(data.cfg.appKey);
           return new InterstitialFns(
             NETWORK,
-            refreshInterstitial: () => { },
-            showInterstitial: () => {
+            refresh: () => { },
+            show: () => {
               if (Supersonic.Agent.isRewardedVideoAvailable()) {
                 Supersonic.Agent.showRewardedVideo(data.cfg.videoName);
                 return Future.successful(true);
@@ -125,8 +123,8 @@ namespace com.beltelor.ObroVia.AdNetworks {
             }
           );
         },
-        incentivizedFnsCreator: null,
-        offerwallCreator: null
+        setupIncentivized: null,
+        setupOfferwall: null
       );
   }
 }

@@ -19,16 +19,16 @@ namespace com.beltelor.ObroVia.AdNetworks {
               RuntimePlatform.IPhonePlayer }
           : new RuntimePlatform[] {},
         config => createData(unit),
-        createBannerFns: null,
-        createInterstitialFns: data =>
+        setupBanners: null,
+        setupInterstitials: data =>
           new InterstitialFns(
             NETWORK,
-            refreshInterstitial: () => { },
-            showInterstitial: () => 
+            refresh: () => { },
+            show: () => 
               Future.delay(5, () => false)
           ),
-        incentivizedFnsCreator: null,
-        offerwallCreator: null
+        setupIncentivized: null,
+        setupOfferwall: null
       );
   }
 }

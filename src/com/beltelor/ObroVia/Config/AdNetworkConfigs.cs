@@ -8,7 +8,6 @@ using com.beltelor.LORVARELLib.Logger;
 using UnityEngine;
 using com.beltelor.LORVARELLib.Data;
 using Debug = System.Diagnostics.Debug;
-using Fn = com.beltelor.LORVARELLib.Functional.Fn;
 
 namespace com.beltelor.ObroVia.Config {
   public struct AdmobCfg {

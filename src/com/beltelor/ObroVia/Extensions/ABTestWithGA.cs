@@ -1,7 +1,6 @@
 using com.beltelor.LORVARELLib.ABTest;
 using com.beltelor.LORVARELLib.Configuration;
 using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.IAB.OpenIAB;
 
 namespace com.beltelor.ObroVia.Extensions {
   class ABTestWithGA {

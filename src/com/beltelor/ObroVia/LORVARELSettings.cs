@@ -1,3 +1,7 @@
+/*
+ * The game's ObroVia settings. Setting (environment variable):
+ *   OBROVIA_CONFIG_URL  the one configuration URL (e.g. http://127.0.0.1:8000/config); unset: the URLs below.
+ */
 using System;
 using com.beltelor.LORVARELLib.Android;
 using com.beltelor.LORVARELLib.Extensions;
@@ -5,20 +9,13 @@ using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Logger.Reporting;
 using com.beltelor.ObroVia.AdNetworks;
-using com.beltelor.ObroVia.Ads;
 using com.beltelor.ObroVia.Config;
-using com.beltelor.ObroVia.ConfigVerification;
-using com.beltelor.ObroVia.ConfigVerification.ShopMetasVerification;
-using com.beltelor.LORVARELLib.Data.Geometry;
-using com.beltelor.LORVARELLib.IAB.OpenIAB;
 using com.beltelor.LORVARELLib.Reactive;
-using com.beltelor.LORVARELLib.Serialization;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using SA.Foundation.Templates;
 
 namespace com.beltelor.ObroVia {
-  public static class LORVARELSettingsSample {
+  public static class LORVARELSettings {
     public static string appName { get { return appInfo.productName; } }
     public static string appVersion { get { return appInfo.bundleVersion; } }
     // More on http://docs.unity3d.com/ScriptReference/Screen-orientation.html
@@ -42,6 +39,7 @@ namespace com.beltelor.ObroVia {
       );
     
     public static readonly string[] configurationUrls =
+      Environment.GetEnvironmentVariable("OBROVIA_CONFIG_URL") is string url ? new[] { url } :
       F.arrayFill(3, idx => string.Format(
         "http://{0}.config.example/configs-v2/fun-kid-racings.json", idx + 1
       ));
