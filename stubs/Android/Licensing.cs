@@ -1,7 +1,7 @@
 // Stands in for the Android licensing service (LVL): "com.android.vending.licensing.ILicensingService" bound from
 // the activity, ILicensingService$Stub.asInterface, and com.google.android.vending.licensing.ResultListener (the
-// Java wrapper around the ILicenseResultListener proxy). Every checkLicense is answered NOT_LICENSED (0x0231) a
-// frame later: this stand-in always refuses.
+// Java wrapper around the ILicenseResultListener proxy). Every checkLicense is answered NOT_LICENSED (0x0231), with
+// no signed data, a frame later: this stand-in always refuses.
 using UnityEngine;
 
 namespace Stubs.Android {
@@ -16,7 +16,7 @@ namespace Stubs.Android {
     }
 
     public void checkLicense(long nonce, string packageName, object listener) =>
-      AdStandIn.later(() => AdStandIn.callJava(listener, "verifyLicense", NOT_LICENSED, null, null));
+      AdStandIn.later(() => AdStandIn.callJava(listener, "verifyLicense", NOT_LICENSED, "", ""));
   }
 
   [JavaClass("com.google.android.vending.licensing.ILicensingService$Stub")]

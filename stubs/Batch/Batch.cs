@@ -27,7 +27,7 @@ namespace Batch {
     public List<Feature> Features = new List<Feature>();
   }
 
-  public enum FailReason { NetworkError, CodeError, UnexpectedError }
+  public enum FailReason { NetworkError, CodeError }
 
   public enum CodeErrorInfoType {
     AlreadyAcquired, AlreadyConsumed, CapReached, Expired, InvalidCode, NotFulfilled, NotYetStarted,

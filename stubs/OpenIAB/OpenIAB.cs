@@ -7,8 +7,8 @@ using System.Linq;
 using UnityEngine;
 
 namespace OnePF {
-  public enum OptionsVerifyMode { VERIFY_EVERYTHING, VERIFY_SKIP, VERIFY_ONLY_KNOWN }
-  public enum SearchStrategy { INSTALLER, BEST_FIT, INSTALLER_THEN_BEST_FIT }
+  public enum OptionsVerifyMode { VERIFY_EVERYTHING }
+  public enum SearchStrategy { INSTALLER_THEN_BEST_FIT }
 
   public class Options {
     public string[] prefferedStoreNames = new string[0], availableStoreNames = new string[0];

@@ -33,7 +33,8 @@ public static class AdColony {
   public static void ShowVideoAd() {
     if (!IsVideoAvailable()) return;
     var zone = zones[0];
-    setAvailable(zone, false);
+    available.Remove(zone);
+    AdStandIn.later(() => OnAdAvailabilityChange?.Invoke(false, zone));
     AdStandIn.show(NAME, "video", () => OnVideoStarted?.Invoke(), () => {
       OnVideoFinished?.Invoke(true);
       load(zone);

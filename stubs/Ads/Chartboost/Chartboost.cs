@@ -12,8 +12,8 @@ namespace ChartboostSDK {
     public override string ToString() => name;
   }
 
-  public enum CBImpressionError { Internal, InternetUnavailable, NoAdFound, SessionNotStarted }
-  public enum CBClickError { UriInvalid, UriUnrecognized, Internal }
+  public enum CBImpressionError { NoAdFound }
+  public enum CBClickError { Internal }
 
   public class CBSettings {
     public static readonly CBSettings Instance = new CBSettings();

@@ -7,8 +7,7 @@ namespace StartApp {
     const string NAME = "StartApp";
     public enum BannerPosition { TOP, BOTTOM }
     public enum BannerType { Auto, Banner, Banner3D }
-    // OFFERWALL is the same mode under the other spelling the callers use.
-    public enum InterstitialMode { Auto, FullPage, Overlaypage, OfferWall, OFFERWALL = OfferWall }
+    public enum InterstitialMode { Auto, FullPage, Overlaypage, OfferWall }
 
     public interface AdEventListener {
       void onReceiveAd();

@@ -45,7 +45,8 @@ public class Supersonic {
 
   public void showRewardedVideo(string placementName) {
     if (!videoReady) return;
-    setVideoReady(false);
+    videoReady = false;
+    AdStandIn.later(() => SupersonicEvents.videoAvailabilityChanged(false));
     AdStandIn.show(NAME, "rewarded video", null, loadVideo,
       () => SupersonicEvents.rewarded(placementName));
   }

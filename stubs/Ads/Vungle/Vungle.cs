@@ -30,7 +30,8 @@ public static class Vungle {
 
   public static void playAd(bool incentivized = false) {
     if (!available) return;
-    setAvailable(false);
+    available = false;
+    AdStandIn.later(() => adPlayableEvent?.Invoke(false));
     AdStandIn.show(NAME, incentivized ? "rewarded video" : "video", () => onAdStartedEvent?.Invoke(), () => {
       onAdFinishedEvent?.Invoke(new AdFinishedEventArgs { IsCompletedView = true });
       load();

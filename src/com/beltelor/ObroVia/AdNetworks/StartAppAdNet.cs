@@ -150,7 +150,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
           data.offerwallLoadListener.receiveAd += () => ready.value = true;
 
           Action requestAd = () => wrapper.loadAd(
-            StartAppWrapper.InterstitialMode.OFFERWALL, 
+            StartAppWrapper.InterstitialMode.OfferWall, 
             data.offerwallLoadListener
           );
           requestAd();
