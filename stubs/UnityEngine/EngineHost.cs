@@ -158,7 +158,7 @@ namespace UnityEngine
 			foreach (var ch in g.tf.children) if (ch.gameObject.activeSelf) tree(ch.gameObject, depth + 1, s);
 		}
 
-		// One object: state, transform, and each component's public/serialized fields.
+		// One object: state, transform, and each component's public/serialized fields (and whether an AudioSource plays).
 		public static string look(GameObject go) {
 			if (!go) return "null\n";
 			var t = go.transform;
@@ -171,6 +171,7 @@ namespace UnityEngine
 				if (c is Behaviour b && !b.enabled) s.Append(" (disabled)");
 				s.Append(':');
 				if (c is RectTransform rt) s.Append(" anchoredPosition=").Append(rt.anchoredPosition).Append(" sizeDelta=").Append(rt.sizeDelta).Append(" rect=").Append(rt.rect);
+				if (c is AudioSource a) s.Append(" isPlaying=").Append(a.isPlaying);
 				foreach (var f in Cloner.fields(c.GetType())) {
 					var n = f.Name;
 					if (n.StartsWith("<")) n = n.Substring(1, n.IndexOf('>') - 1);
