@@ -1,8 +1,9 @@
 /*
  * The host: does Unity's part for the game. Starts the local backend (stubs/Backend), points the settings at it,
  * registers the scenes (Scenes.cs), opens "Main" and runs frames in real time (about 60 a second) while it reads
- * commands from stdin; each runs on the main thread between frames (README.md, "Start", lists them). The argument
- * picks the game data: plain (default) or single. End of input quits.
+ * commands from stdin; each runs on the main thread between frames (README.md, "Start", lists them). The first
+ * argument picks the game data: plain (default) or single; `test LEVEL` opens that level scene alone instead (the
+ * game's level test mode). End of input quits.
  */
 using System;
 using System.Collections.Concurrent;
@@ -19,13 +20,14 @@ using Object = UnityEngine.Object;
 public static class Program {
   public static int Main(string[] args) {
     Console.SetError(Console.Out); // the game's log lines among the rest
-    var data = args.Length > 0 ? args[0] : "plain";
+    var test = Array.IndexOf(args, "test");
+    var data = args.Length > 0 && test != 0 ? args[0] : "plain";
     try { GameScenes.worlds(data); } catch (ArgumentException e) { Console.WriteLine("host: " + e.Message); return 1; }
     var backend = new Stubs.Backend();
     GameScenes.settings(backend.start(), data);
     GameScenes.register(data);
-    Console.WriteLine("host: backend at " + backend.url + "; commands: click, press, release, key, trigger, type, wait, look, quit");
-    EngineHost.loadScene("Main");
+    Console.WriteLine("host: backend at " + backend.url + "; commands: click, press, release, key, trigger, collide, type, wait, look, gradle, console, quit");
+    EngineHost.loadScene(test >= 0 && test + 1 < args.Length ? args[test + 1] : "Main");
 
     var commands = new BlockingCollection<string>();
     new Thread(() => {
@@ -93,8 +95,15 @@ public static class Program {
         else if (how == "up") EngineHost.keyUp(key);
         return 0;
       case "trigger":
+      case "collide":
         var pair = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        EngineHost.triggerEnter(find(pair[0]), find(pair[1]));
+        if (words[0] == "trigger") EngineHost.triggerEnter(find(pair[0]), find(pair[1]));
+        else EngineHost.collisionEnter(find(pair[0]), find(pair[1]));
+        return 0;
+      case "gradle":
+      case "console":
+        var said = words[0] == "gradle" ? Tools.gradle(arg) : Tools.console(arg);
+        if (said != "") Console.WriteLine(said);
         return 0;
       case "type":
         var field = arg.Split(' ', 2);

@@ -1,5 +1,5 @@
 // Stand-in for Ferr2D Terrain Tools (global namespace): the path component with its Hermite spline point, the
-// path terrain that builds a fill mesh from its path, and the terrain material asset.
+// path terrain that builds a fill mesh (and a collider) from its path, and the terrain material asset.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -65,6 +65,7 @@ public class Ferr2DT_PathTerrain : MonoBehaviour, Ferr2D_IPath, Ferr.IProcedural
     mesh.vertices = verts;
     mesh.triangles = fill == Ferr2DT_FillMode.None ? new int[0] : triangulate(pts).ToArray();
     MeshFilter.mesh = mesh;
+    if (createCollider && GetComponent<Collider2D>() == null) gameObject.AddComponent<Collider2D>(); // the edge collider
     if (terrainMaterial == null) return;
     var mr = GetComponent<MeshRenderer>();
     if (mr == null) mr = gameObject.AddComponent<MeshRenderer>();

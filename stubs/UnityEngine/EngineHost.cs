@@ -183,6 +183,7 @@ namespace UnityEngine
 		}
 
 		static string show(object v) {
+			if (v is Mesh mesh) return mesh ? "(" + mesh.vertexCount + " vertices, " + mesh.triangles.Length / 3 + " triangles)" : "null";
 			if (v is Object o) return o ? o.name : "null";
 			if (v == null) return "null";
 			if (v is string str) return "\"" + str + "\"";

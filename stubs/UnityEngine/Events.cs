@@ -1,4 +1,6 @@
-// Stand-in for Unity's UnityEngine.Events: UnityEvent with listeners added in code, and UnityAction.
+// Stand-in for Unity's UnityEngine.Events: UnityEvent with listeners added in code, and UnityAction. Also the
+// persistent calls a scene or prefab sets in the inspector (a method of an object with a bool argument, as the
+// editor's UnityEventTools.AddBoolPersistentListener adds them): serialized, so a copy calls the copied object.
 using System;
 using System.Collections.Generic;
 
@@ -11,8 +13,24 @@ namespace UnityEngine.Events
 	public class UnityEvent
 	{
 		[NonSerialized] readonly List<UnityAction> calls = new List<UnityAction>();
+		[SerializeField] List<PersistentCall> persistentCalls = new List<PersistentCall>();
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+		public void AddPersistentListener(Object target, string methodName, bool argument) {
+			persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
+		}
+		public void Invoke() {
+			foreach (var c in calls.ToArray()) c();
+			foreach (var p in persistentCalls.ToArray())
+				if (p.target) p.target.GetType().GetMethod(p.methodName, new[] { typeof(bool) }).Invoke(p.target, new object[] { p.argument });
+		}
+	}
+
+	[Serializable]
+	public class PersistentCall
+	{
+		public Object target;
+		public string methodName;
+		public bool argument;
 	}
 
 	[Serializable]

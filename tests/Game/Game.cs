@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Assets.Code;
@@ -25,8 +26,9 @@ static class Game {
   [ModuleInitializer]
   internal static void settings() => GameScenes.settings(backend.start());
 
-  /// A new start of the program: the framework and the settings anew; the saved state kept, or a new one (given prefs).
-  public static void start(string data = "plain", bool keepPrefs = false, Action prefs = null) {
+  /// A new start of the program: the framework and the settings anew; the saved state kept, or a new one (given prefs);
+  /// the first scene "Main", or a level scene alone (the level test mode).
+  public static void start(string data = "plain", bool keepPrefs = false, Action prefs = null, string scene = "Main") {
     frames(1); // the store's answers still on their way to the last run
     if (!keepPrefs) {
       if (prefsFile != null) File.Delete(prefsFile);
@@ -35,11 +37,16 @@ static class Game {
     EngineHost.reset();
     typeof(ObroVia).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     typeof(TLPIAB).GetProperty("initialized").SetValue(null, false);
-    typeof(Main).Assembly.GetType("Assets.Code.Settings").TypeInitializer.Invoke(null, null);
     prefs?.Invoke();
+    // The settings read anew (a type initializer's Invoke runs it once per process only).
+    var init = new DynamicMethod("", null, Type.EmptyTypes, typeof(Main).Module, true);
+    var il = init.GetILGenerator();
+    il.Emit(OpCodes.Call, typeof(Main).Assembly.GetType("Assets.Code.Settings").TypeInitializer);
+    il.Emit(OpCodes.Ret);
+    init.Invoke(null, null);
     GameScenes.register(data);
-    EngineHost.loadScene("Main");
-    until(() => screen == "Start" && ObroVia.instance.ads.pureValue.isSome, real: true);
+    EngineHost.loadScene(scene);
+    until(() => screen == (scene == "Main" ? "Start" : "Play") && ObroVia.instance.ads.pureValue.isSome, real: true);
   }
 
   public static Main main => Object.FindObjectOfType<Main>();
