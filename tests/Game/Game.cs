@@ -49,6 +49,21 @@ static class Game {
     until(() => screen == (scene == "Main" ? "Start" : "Play") && ObroVia.instance.ads.pureValue.isSome, real: true);
   }
 
+  /// A start with the backend's configuration changed: `from` replaced by `to`.
+  public static void startWithConfig(string from, string to, Action test) {
+    var original = backend.configFile;
+    var config = Path.Combine(Path.GetTempPath(), $"config-{Guid.NewGuid()}.json");
+    File.WriteAllText(config, File.ReadAllText(original).Replace(from, to));
+    backend.configFile = config;
+    try {
+      start();
+      test();
+    } finally {
+      backend.configFile = original;
+      File.Delete(config);
+    }
+  }
+
   public static Main main => Object.FindObjectOfType<Main>();
 
   public static void frames(float seconds) {

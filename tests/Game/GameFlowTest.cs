@@ -298,22 +298,23 @@ public class GameFlowTest {
 
   [Fact]
   public void theDaysWorldIsOpenTillMidnightWhenTheConfigSaysSo() {
-    var original = Game.backend.configFile;
-    var config = Path.Combine(Path.GetTempPath(), $"config-{Guid.NewGuid()}.json");
-    File.WriteAllText(config, File.ReadAllText(original).Replace("\"day-unlocks\": false", "\"day-unlocks\": true"));
-    Game.backend.configFile = config;
-    try {
-      Game.start();
+    Game.startWithConfig("\"day-unlocks\": false", "\"day-unlocks\": true", () => {
       var day = DateTime.Now.DayOfYear % 4;
       Game.click("Start/Start");
       Game.click($"Grid/Button(Clone)[{day + 1}]/Background");
       Assert.Equal("CarSelect", Game.screen);
       var midnight = (DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds;
       Assert.InRange(Game.main.selectedWorld.value.tempUnlockTime - Time.time, midnight - 2, midnight + 2);
-    } finally {
-      Game.backend.configFile = original;
-      File.Delete(config);
-    }
+    });
+  }
+
+  [Fact]
+  public void adsAreOffWhenTheConfigSaysNeverAndStayOnWhenTheLicenceIsRefused() {
+    const string when = "\"value\": \"if-not-purchased\"";
+    Game.startWithConfig(when, "\"value\": \"never\"",
+      () => Assert.IsType<LorvarelAdsNoOpImpl>(ObroVia.instance.ads.pureValue.get));
+    Game.startWithConfig(when, "\"value\": \"unlicensed\"",
+      () => Assert.IsType<LorvarelAdsImpl>(ObroVia.instance.ads.pureValue.get));
   }
 
   [Fact]
