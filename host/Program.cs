@@ -27,7 +27,7 @@ public static class Program {
     GameScenes.settings(backend.start(), data);
     GameScenes.register(data);
     Console.WriteLine("host: backend at " + backend.url + "; commands: click, press, release, key, trigger, collide, type, wait, look, gradle, console, quit");
-    EngineHost.loadScene(test >= 0 && test + 1 < args.Length ? args[test + 1] : "Main");
+    EngineHost.loadScene(test >= 0 && test + 1 < args.Length ? args[test + 1] : "Loader");
 
     var commands = new BlockingCollection<string>();
     new Thread(() => {
@@ -97,6 +97,8 @@ public static class Program {
       case "trigger":
       case "collide":
         var pair = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        foreach (var path in pair)
+          if (!find(path).GetComponent<Collider2D>()) { Console.WriteLine("host: no collider at " + path + ", no contact"); return 0; }
         if (words[0] == "trigger") EngineHost.triggerEnter(find(pair[0]), find(pair[1]));
         else EngineHost.collisionEnter(find(pair[0]), find(pair[1]));
         return 0;

@@ -3,17 +3,20 @@
  * again): "advanced" (a motorbike with its own controls and achievement stars per level), "boat" (a boat on water),
  * "firefighter" (a fire engine with a water cannon and monkeys; fires in the levels) and "pony" (the pony customize
  * screen with a skeleton built in code; a pony as the car). And what every level scene holds besides the track:
- * water, mud, and one of each level component of Assets.Code.Utils on placeholders (under "Level/Props").
+ * water, mud, and one of each level component of Assets.Code.Utils on placeholders (under "Level/Props"), with the
+ * car's functions that the level's events call, and grass and a tree in the wind.
  */
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assets;
 using Assets.Code;
 using Assets.Code.Advanced;
 using Assets.Code.Firefighters;
 using Assets.Code.Pony;
 using Assets.Code.Screens;
 using Assets.Code.Sounds;
+using Assets.Code.Spine;
 using Assets.Code.Utils;
 using DG.Tweening;
 using DG.Tweening.Core;
@@ -62,6 +65,7 @@ public static partial class GameScenes {
       case "firefighter":
         var truck = (FirefighterCar) car(typeof(FirefighterCar));
         cannon(truck.body.transform);
+        put<PoliceLights>(truck.body.transform, "PoliceLights", 0, 1).policeLights = asset("Police lights", go => go.AddComponent<SpriteRenderer>());
         var monkey = fill(EngineHost.prefab("Monkey").AddComponent<FirefighterMonkey>(), "cannon");
         monkey.cannon = cannon(monkey.transform);
         monkey.body.gameObject.AddComponent<Collider2D>();
@@ -87,6 +91,8 @@ public static partial class GameScenes {
         pony.runAnimation = "run";
         pony.idleAnimation = "idle";
         pony.jumpAnimation = "jump";
+        var trail = put<PonyTrailSizer>(pony.body.transform, "Trail", -1);
+        (trail.trail, trail.trailWidthRange, trail.maxMoveSpeed, trail.changeSpeed) = (trail.gameObject.AddComponent<TrailRenderer>(), new AdvancedInspector.RangeFloat(0.2f, 1), 10, 5);
         foreach (var w in worlds) w.customCar = pony;
         break;
     }
@@ -114,6 +120,8 @@ public static partial class GameScenes {
     ui.backFlipAnim = flipText(ui.backFlipText, "Back flip!");
     ui.frontFlipAnim = flipText(ui.frontFlipText, "Front flip!");
     ui.tiltIndicatorMaxOffset = 100;
+    nest(ui, "keyControlsParent", "leftTilt", "rightTilt");
+    nest(ui, "tiltControlsParent", "tiltBar", "tiltIndicator");
     bike.customGameUIPrefab = ui;
     return bike;
   }
@@ -346,6 +354,13 @@ public static partial class GameScenes {
     gateSwitch.layerMask = 1 << 8;
     (gateSwitch.onTrigger = new UnityEvent()).AddListener(() => gate.SetActive(false));
     trigger<VelocityOnTrigger>(p, "Booster", 37).velocity = new Vector2(30, 0);
+    // The car's functions, called by the level's events: the controls off (the wheels held) and on again.
+    var functions = put<CarFunctions>(p, "CarFunctions", 0);
+    foreach (var on in new[] { false, true }) {
+      var controls = trigger<UnityEventOnTrigger>(p, on ? "ControlsOn" : "ControlsOff", on ? 39 : 38).onTrigger = new UnityEvent();
+      controls.AddPersistentListener(functions, "setControlsActive", on);
+      controls.AddPersistentListener(functions, "lockWheelPositions", !on);
+    }
     // Moving by themselves: a saw, a cloud, a balloon, a ball kicked off, a waving flag, a drawbridge's motor, a
     // buoy in the water; and a destructible wall.
     set(put<Body2DMove>(p, "Saw", 40, 3), "rotationSpeed", 90f);
@@ -359,5 +374,35 @@ public static partial class GameScenes {
     put<JointMotorTarget>(p, "Drawbridge", 48).targetAngle = 45;
     put<WaterFloatSimple>(p, "Buoy", 25);
     put<D2dSetLayer>(p, "Wall", 50);
+    // Grass and a tree swaying in the wind.
+    put<WindySpriteManager>(p, "Wind", 0);
+    foreach (var type in new[] { WindySprite.Type.LINEAR, WindySprite.Type.CIRCULAR }) {
+      var windy = put<WindySprite>(p, type == WindySprite.Type.LINEAR ? "Grass" : "Tree", 6);
+      (windy.sprite, windy.type, windy.shift) = (blank<Sprite>(windy.name), type, (byte) (10 * (int) type));
+    }
+    if (game == "pony") butterfly(p);
+  }
+
+  // A Spine decoration of the pony game's levels: a butterfly in a random skin, its body tinted, its wings flapping
+  // on a second track, animated only while seen.
+  static void butterfly(Transform parent) {
+    var data = new Spine.SkeletonData { name = "Butterfly" };
+    var slot = new Spine.SlotData(0, "body") { attachmentName = "body" };
+    data.slots.Add(slot);
+    foreach (var skin in new[] { "default", "blue", "yellow" }) {
+      var s = new Spine.Skin(skin);
+      s.AddAttachment(0, "body", new Spine.RegionAttachment("body"));
+      data.skins.Add(s);
+    }
+    data.defaultSkin = data.skins.Items[0];
+    var animation = put<SkeletonAnimation>(parent, "Butterfly", 24, 4);
+    animation.skeletonDataAsset = new SkeletonDataAsset { skeletonData = data, name = "Butterfly skeleton" };
+    animation.AnimationName = "fly";
+    animation.gameObject.AddComponent<MeshRenderer>();
+    animation.gameObject.AddComponent<SpineRandomSkin>();
+    animation.gameObject.AddComponent<SpineSlotColor>().targetSlot = "body";
+    var wings = animation.gameObject.AddComponent<SpineAnimationSecondTrack>();
+    (wings.animation, wings.animationName) = (animation, "flap");
+    animation.gameObject.AddComponent<SpineAnimateOnlyVisible>();
   }
 }

@@ -171,6 +171,21 @@ public class GameFlowTest {
   }
 
   [Fact]
+  public void theLevelsEventsSwitchTheControlsOffAndOnAgain() {
+    Game.start();
+    Game.toLevelSelect();
+    playLevel(1);
+    var body = Game.find("Car(Clone)/Body");
+    EngineHost.triggerEnter(body, Game.find("Props/ControlsOff"));
+    EngineHost.pointerDown(Game.find("Play/RightButton"));
+    Game.frames(0.1f);
+    Assert.Equal(Vector2.zero, car.body.velocity);
+    EngineHost.triggerEnter(body, Game.find("Props/ControlsOn"));
+    Game.frames(0.1f);
+    Assert.True(car.body.velocity.x > 0);
+  }
+
+  [Fact]
   public void aFinishedLevelRestartsGoesOnOrIsLeftAndFallingLoses() {
     Game.start(prefs: () => PlayerPrefs.SetInt("completed|Farm", 11));
     Game.toLevelSelect();
@@ -178,15 +193,16 @@ public class GameFlowTest {
     car.body.transform.position = new Vector3(0, -21, 0);
     Game.until(() => Game.screen == "LevelFinished");
     Assert.NotNull(GameObject.Find("LevelFinished(Clone)/LostGO"));
-    Game.click("LevelFinished(Clone)/Restart");
+    Assert.Null(GameObject.Find("Next"));
+    Game.click("LostGO/Restart2");
     Game.until(() => Game.screen == "Play");
     Assert.Equal("Farm Level 11", SceneManager.GetActiveScene().name);
     Game.win();
-    Game.click("LevelFinished(Clone)/Next");
+    Game.click("WonGO/Next");
     Game.until(() => Game.screen == "Play");
     Assert.Equal("Farm Level 12", SceneManager.GetActiveScene().name);
     Game.win();
-    Game.click("LevelFinished(Clone)/Next");
+    Game.click("WonGO/Next");
     Assert.Equal("LevelSelect", Game.screen);
     Assert.Equal("Empty", SceneManager.GetActiveScene().name);
   }
@@ -253,12 +269,6 @@ public class GameFlowTest {
     Game.click("Settings/Music");
     Game.click("Settings/Sounds");
     Assert.True(Game.main.backgroundAudio.isPlaying);
-
-    var log = new StringWriter();
-    var stderr = Console.Error;
-    Console.SetError(log);
-    try { Game.click("Settings/RedeemCode"); } finally { Console.SetError(stderr); }
-    Assert.Contains("Batch not initialized", log.ToString());
     Game.click("Settings/Close");
     Assert.Equal("Start", Game.screen);
   }

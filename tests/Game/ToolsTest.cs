@@ -18,7 +18,7 @@ public class ToolsTest {
     EngineHost.triggerEnter(Game.find("Car(Clone)/Body"), Game.find("Level/Coin1"));
     Game.win();
     Assert.Equal(3, PlayerPrefs.GetInt("completed|Farm", 0));
-    Game.click("LevelFinished(Clone)/Restart");
+    Game.click("WonGO/Restart");
     Game.until(() => Game.screen == "Play");
     Assert.Equal("Farm Level 3", SceneManager.GetActiveScene().name);
     Assert.NotNull(GameObject.Find("Level/Coin1"));

@@ -143,7 +143,8 @@ public class VariantsTest {
     Game.start("pony");
     Game.click("Start/Start");
     Assert.Equal("PonyCustomize(Clone)", Game.screen);
-    Func<string, bool> worn = slot => Object.FindObjectOfType<SkeletonAnimation>().skeleton.FindSlot(slot).Attachment != null;
+    Func<SkeletonAnimation> pony = () => Object.FindObjectsOfType<SkeletonAnimation>().Single(a => a.name != "Butterfly");
+    Func<string, bool> worn = slot => pony().skeleton.FindSlot(slot).Attachment != null;
     Assert.True(worn("akis_1") && !worn("akis_2") && worn("kunas"));
     Game.click("ItemsPanel/ItemButton(Clone)[3]"); // the eyes in the third colour
     Assert.Contains("akis_1:2", PlayerPrefs.GetString("pony-skin", ""));
@@ -159,7 +160,7 @@ public class VariantsTest {
     Assert.Equal("LevelSelect", Game.screen);
     play(1);
     Assert.True(worn("akis_2") && !worn("akis_1"));
-    Assert.Equal("jump", Object.FindObjectOfType<SkeletonAnimation>().AnimationName);
+    Assert.Equal("jump", pony().AnimationName);
   }
 
   [Fact]
