@@ -1,5 +1,5 @@
 /*
- * The rest of LorvarelAdsImpl: hiding the banner that was shown last.
+ * The rest of LorvarelAdsImpl: hiding the banners.
  */
 using com.beltelor.ObroVia.AdNetworks;
 using com.beltelor.LORVARELLib.Extensions;
@@ -7,7 +7,7 @@ using com.beltelor.LORVARELLib.Functional;
 
 public partial class LorvarelAdsImpl {
   public void hideBanner() {
-    lastBannerNetwork.each(n => bannerFns.get(n).each(b => b.hide()));
+    bannerFns.Values.each(b => b.hide());
     lastBannerNetwork = F.none<AdNetwork>();
   }
 }

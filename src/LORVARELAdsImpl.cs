@@ -113,7 +113,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
 
     // Ready to roll!
     lastInterstitial = config.interstitials.map(
-      a => 0 - a.cooldownBetweenInterstitials - a.firstInterstitialDelay
+      a => a.firstInterstitialDelay - a.cooldownBetweenInterstitials
     ).getOrElse(() => int.MinValue);
     cooldownBetweenInterstitials = config.interstitials.map(
       a => a.cooldownBetweenInterstitials

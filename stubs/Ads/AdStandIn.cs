@@ -50,7 +50,8 @@ namespace Stubs {
       });
     }
 
-    /// A view that stays on screen until hidden: GameObject "<network> <kind>" (a banner by default).
+    /// A view that stays on screen until hidden: GameObject "<network> <kind>" (a banner by default); a stdout line
+    /// when it is shown and when it is hidden.
     public static void showView(string network, string kind = "banner") {
       var key = network + " " + kind;
       if (views.TryGetValue(key, out var go) && go != null) return;
@@ -67,6 +68,7 @@ namespace Stubs {
       record(network, "hide " + kind);
       views.Remove(key);
       Object.Destroy(go);
+      Console.WriteLine("[ads stand-in] " + key + " hidden");
     }
 
     /// Calls a method of a Java stand-in object, whether it reaches us wrapped in an AndroidJavaObject or as itself.

@@ -1,5 +1,6 @@
 // Stands in for the maker's InMobi Java bridge, com.beltelor.inmobi.UnityBridge (InMobi SDK banners and
-// interstitials over JNI); no ad server. Its ads call the com.beltelor.inmobi.IUnityAdListener proxy.
+// interstitials over JNI); no ad server. Its ads call the com.beltelor.inmobi.IUnityAdListener proxy. A placement's
+// type is the InMobi account's: in this stand-in's account an id ending in 3 is a rewarded placement.
 using UnityEngine;
 
 namespace Stubs.Android {
@@ -22,6 +23,6 @@ namespace Stubs.Android {
       new JavaAd(NAME, true, $"{placementId} top={isTop} {width}x{height} refresh={refreshInterval}", listener, events);
 
     public static JavaAd createInterstitial(long placementId, AndroidJavaProxy listener) =>
-      new JavaAd(NAME, false, placementId.ToString(), listener, events);
+      new JavaAd(NAME, false, placementId.ToString(), listener, events, placementId % 10 == 3);
   }
 }

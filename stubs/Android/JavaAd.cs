@@ -1,6 +1,6 @@
 // Shared part of the Java ad bridge stand-ins (InMobi, Inneractive, WapStart): stands in for the banner or
-// interstitial Java object a bridge creates. It loads, shows and hides through AdStandIn and calls the listener
-// proxy's Java-side methods, named per network.
+// interstitial Java object a bridge creates (a rewarded one when the bridge says so). It loads, shows and hides
+// through AdStandIn and calls the listener proxy's Java-side methods, named per network.
 using Stubs;
 using UnityEngine;
 
@@ -19,10 +19,10 @@ namespace Stubs.Android {
     readonly Events events;
     bool ready, visible;
 
-    public JavaAd(string network, bool banner, string what, AndroidJavaProxy listener, Events events) {
+    public JavaAd(string network, bool banner, string what, AndroidJavaProxy listener, Events events, bool rewarded = false) {
       this.network = network;
       this.banner = banner;
-      kind = banner ? "banner" : "interstitial";
+      kind = banner ? "banner" : rewarded ? "rewarded" : "interstitial";
       this.listener = listener;
       this.events = events;
       AdStandIn.record(network, $"create {kind} {what}");

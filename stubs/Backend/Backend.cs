@@ -1,8 +1,9 @@
-// Stands in for the game maker's servers: the remote configuration (config.json beside this file, with "$BACKEND"
-// replaced by this server's base URL), geocoding (CSV "ip,cc,region,city,lat,lon,zip"), the analytics collector
-// (Google Analytics Measurement Protocol hits), the error reporter (Sentry store API) and the rate-us form.
+// Stands in for the servers the game talks to: the maker's remote configuration (config.json beside this file, with
+// "$BACKEND" replaced by this server's base URL), geocoding (CSV "ip,cc,region,city,lat,lon,zip") and rate-us form,
+// Google Analytics (the analytics collector: Measurement Protocol hits) and Sentry (the error reporter: store API).
 // An HTTP server on 127.0.0.1 at a free port; what it receives is kept in the lists below (lock a list to read it
-// while the server runs).
+// while the server runs) and printed, a line per item ("backend: hit ...", "backend: error report ...",
+// "backend: rate-us form ...").
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +11,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using System.Threading.Tasks;
 
 namespace Stubs {
@@ -66,9 +68,21 @@ namespace Stubs {
           type = "application/json";
         }
         else if (path == "/geo") answer = $"\"{req.RemoteEndPoint.Address}\",\"{country}\",\"\",\"\",\"\",\"\",\"\"";
-        else if (path == "/collect") add(hits, fields(req.HttpMethod == "POST" ? body : req.Url.Query.TrimStart('?')));
-        else if (path.StartsWith("/api/") && path.EndsWith("/store/")) add(errorReports, req.Headers["X-Sentry-Auth"] + "\n" + body);
-        else if (path == "/rate-us") add(rateUsPosts, fields(body));
+        else if (path == "/collect") {
+          var hit = fields(req.HttpMethod == "POST" ? body : req.Url.Query.TrimStart('?'));
+          add(hits, hit);
+          Console.WriteLine($"backend: hit {hit.GetValueOrDefault("t")} " +
+            string.Join("/", new[] { "ec", "ea", "el", "cd" }.Where(hit.ContainsKey).Select(k => hit[k])));
+        }
+        else if (path.StartsWith("/api/") && path.EndsWith("/store/")) {
+          add(errorReports, req.Headers["X-Sentry-Auth"] + "\n" + body);
+          Console.WriteLine("backend: error report " + JsonDocument.Parse(body).RootElement.GetProperty("message").GetString().Split('\n')[0]);
+        }
+        else if (path == "/rate-us") {
+          var post = fields(body);
+          add(rateUsPosts, post);
+          Console.WriteLine("backend: rate-us form " + post.GetValueOrDefault("data"));
+        }
         else status = 404;
       }
       catch (Exception e) {

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Application, Screen, Debug and Resources: an Android player build (no editor, not a
-// development build unless GAME_DEBUG_BUILD=1); OpenURL is recorded in EngineHost.openedUrls; exceptions from
-// messages and coroutines are logged to stderr and to Application.logMessageReceivedThreaded, as Unity does.
+// development build unless GAME_DEBUG_BUILD=1); OpenURL is recorded in EngineHost.openedUrls; Debug.Log, LogWarning,
+// LogError and exceptions from messages and coroutines are logged to stderr and to
+// Application.logMessageReceivedThreaded, as Unity does.
 using System;
 using System.Collections.Generic;
 
@@ -15,7 +16,7 @@ namespace UnityEngine
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceivedThreaded;
 		internal static void log(string message, string stackTrace, LogType type) {
-			Console.Error.WriteLine(type + ": " + message + "\n" + stackTrace);
+			Console.Error.WriteLine(type == LogType.Exception ? type + ": " + message + "\n" + stackTrace : message);
 			logMessageReceivedThreaded?.Invoke(message, stackTrace, type);
 		}
 
@@ -48,6 +49,9 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static bool isDebugBuild { get { return Environment.GetEnvironmentVariable("GAME_DEBUG_BUILD") == "1"; } }
+		public static void Log(object message) { Application.log(message + "", Environment.StackTrace, LogType.Log); }
+		public static void LogWarning(object message) { Application.log(message + "", Environment.StackTrace, LogType.Warning); }
+		public static void LogError(object message) { Application.log(message + "", Environment.StackTrace, LogType.Error); }
 		public static void LogException(Exception e) { Application.log(e.GetType().FullName + ": " + e.Message, e.StackTrace ?? "", LogType.Exception); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0) { }

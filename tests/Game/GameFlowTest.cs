@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Assets.Code;
 using com.beltelor.ObroVia;
@@ -239,6 +238,27 @@ public class GameFlowTest {
   }
 
   [Fact]
+  public void theFirstInterstitialWaitsForTheConfiguredDelay() {
+    Game.startWithConfig("\"first-interstitial-delay\": 1,", "\"first-interstitial-delay\": 600,", () => {
+      Func<int> interstitials = () => Stubs.AdStandIn.asked.Count(a => a.Split(' ')[1] == "show" && !a.EndsWith("banner") && !a.EndsWith("panel"));
+      var shown = interstitials();
+      Game.toLevelSelect();
+      playLevel(1);
+      Game.win();
+      Game.frames(0.2f);
+      Assert.Equal(shown, interstitials());
+      Time.fixedDeltaTime = 1;
+      EngineHost.frame(600);
+      Time.fixedDeltaTime = 0.02f;
+      Game.click("LevelFinished(Clone)/Restart");
+      Game.until(() => Game.screen == "Play");
+      Game.win();
+      Game.frames(0.2f);
+      Assert.Equal(shown + 1, interstitials());
+    });
+  }
+
+  [Fact]
   public void settingsToggleMusicAndSoundsForGood() {
     Game.start();
     Game.click("Main/Settings");
@@ -253,14 +273,16 @@ public class GameFlowTest {
     Game.click("Settings/Music");
     Game.click("Settings/Sounds");
     Assert.True(Game.main.backgroundAudio.isPlaying);
-
-    var log = new StringWriter();
-    var stderr = Console.Error;
-    Console.SetError(log);
-    try { Game.click("Settings/RedeemCode"); } finally { Console.SetError(stderr); }
-    Assert.Contains("Batch not initialized", log.ToString());
     Game.click("Settings/Close");
     Assert.Equal("Start", Game.screen);
+  }
+
+  [Fact]
+  public void anErrorTheGameLogsReachesTheErrorReporter() {
+    Game.start();
+    Game.click("Main/Settings");
+    Game.click("Settings/RedeemCode"); // Batch is not set up: the game logs an error
+    Game.until(() => { lock (Game.backend.errorReports) return Game.backend.errorReports.Any(r => r.Contains("ERROR: Batch not initialized")); }, real: true);
   }
 
   [Fact]

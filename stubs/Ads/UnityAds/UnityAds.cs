@@ -1,5 +1,6 @@
 // Stands in for the Unity Ads SDK (UnityEngine.Advertisements: video placements); no ad server. A placement starts
-// loading when first asked about and loads its next ad after each one shown.
+// loading when first asked about and loads its next ad after each one shown; one whose id names it rewarded (as
+// the dashboard's default "rewardedVideo") shows rewarded videos.
 using System;
 using System.Collections.Generic;
 using Stubs;
@@ -38,7 +39,7 @@ namespace UnityEngine.Advertisements {
         return;
       }
       placements[placementId] = false;
-      AdStandIn.show(NAME, "video", null, () => {
+      AdStandIn.show(NAME, placementId.ToLowerInvariant().Contains("rewarded") ? "rewarded video" : "video", null, () => {
         options?.resultCallback?.Invoke(ShowResult.Finished);
         load(placementId);
       });

@@ -132,7 +132,7 @@ namespace com.beltelor.LORVARELLib.Concurrent {
     public static Future<A> timeout<A>(this Future<A> future, float seconds, Fn<Exception> onTimeout) =>
       Future.a<A>(p => {
         future.onComplete(t => p.tryComplete(t));
-        ASync.WithDelay(seconds, () => p.tryCompleteError(onTimeout()));
+        ASync.WithDelay(seconds, () => { if (future.value.isEmpty) p.tryCompleteError(onTimeout()); });
       }, future.name);
   }
 }

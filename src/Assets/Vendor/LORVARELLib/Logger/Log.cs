@@ -1,8 +1,10 @@
 /*
- * Logging by level to the console (standard error). Messages below the logger's level are
- * dropped; callers check isDebug/isInfo before building costly messages.
+ * Logging by level through the engine's log (Debug.Log, LogWarning, LogError), which error reporting
+ * hears. Messages below the logger's level are dropped; callers check isDebug/isInfo before building
+ * costly messages.
  */
 using System;
+using UnityEngine;
 
 namespace com.beltelor.LORVARELLib.Logger {
   public interface ILog {
@@ -27,7 +29,11 @@ namespace com.beltelor.LORVARELLib.Logger {
       write(Log.Level.ERROR, ex == null ? msg : $"{msg}\n{ex}");
 
     void write(Log.Level l, string msg) {
-      if (l >= level) Console.Error.WriteLine($"[{DateTime.Now:HH:mm:ss.fff}] {l}: {msg}");
+      if (l < level) return;
+      var line = $"[{DateTime.Now:HH:mm:ss.fff}] {l}: {msg}";
+      if (l == Log.Level.ERROR) Debug.LogError(line);
+      else if (l == Log.Level.WARN) Debug.LogWarning(line);
+      else Debug.Log(line);
     }
   }
 
