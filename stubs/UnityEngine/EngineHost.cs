@@ -1,9 +1,9 @@
-// Stand-in for Unity's player loop, build settings, input and screen: what the host drives (see CONTRACTS.md).
+// Stand-in for Unity's player loop, build settings, input and screen: what the host drives.
 // API: registerScene(string, Action), loadScene(string), registerResource(string, Object), prefab(string),
 // frame(float), post(Action), keyDown/keyUp(KeyCode), acceleration, pointerDown/pointerUp/click(GameObject)
 // (these return whether a handler was reached), triggerEnter/triggerStay/triggerExit/collisionEnter/
 // collisionStay/collisionExit(GameObject, GameObject), look(), look(GameObject), openedUrls, played, reset().
-// Added beyond the contract: collisionExit (ends what Rigidbody2D.IsTouchingLayers sees) and the bool results.
+// collisionExit ends what Rigidbody2D.IsTouchingLayers sees.
 // Also for the host: Application.identifier (the package name) and Screen.width/height/dpi are settable;
 // Camera.main is the enabled camera tagged "MainCamera"; Sprite.Create makes a sprite's quad.
 using System;

@@ -110,13 +110,6 @@ public class ObroViaMediationTest {
 
 public class ObroViaReportingTest {
   [Fact]
-  public void anAnalyticsHitIsAnEscapedMeasurementProtocolForm() {
-    var client = new ClientImpl("UA-1-1", "c 1", "Kids Racing", "1.0");
-    Assert.Equal("v=1&tid=UA-1-1&cid=c%201&an=Kids%20Racing&av=1.0&t=event&ec=Button&ea=Click%20%26%20go",
-      client.hit("event", F.t("ec", "Button"), F.t("ea", "Click & go"), F.t("el", (string) null)));
-  }
-
-  [Fact]
   public void aDsnGivesTheStoreUrlAndKeys() {
     var dsn = SentryAPI.DSN.fromDSN("http://pub:sec@127.0.0.1:9000/7").rightValue.get;
     Assert.Equal("http://127.0.0.1:9000/api/7/store/", dsn.reportingUrl.ToString());

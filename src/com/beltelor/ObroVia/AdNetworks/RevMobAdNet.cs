@@ -20,7 +20,6 @@ namespace com.beltelor.ObroVia.AdNetworks {
           RevMob.Active = true;
           var revmob = RevMob.Start(null);
           var callbacksGO = new GameObject("revmob callbacks");
-          UnityEngine.Object.DontDestroyOnLoad(callbacksGO);
           var callbacks = callbacksGO.AddComponent<RevMobCallbacks>();
           revmob.SetListener(callbacks);
           
