@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Assets.Code;
 using com.beltelor.ObroVia;
@@ -255,6 +254,27 @@ public class GameFlowTest {
   }
 
   [Fact]
+  public void theFirstInterstitialWaitsForTheConfiguredDelay() {
+    Game.startWithConfig("\"first-interstitial-delay\": 1,", "\"first-interstitial-delay\": 600,", () => {
+      Func<int> interstitials = () => Stubs.AdStandIn.asked.Count(a => a.Split(' ')[1] == "show" && !a.EndsWith("banner") && !a.EndsWith("panel"));
+      var shown = interstitials();
+      Game.toLevelSelect();
+      playLevel(1);
+      Game.win();
+      Game.frames(0.2f);
+      Assert.Equal(shown, interstitials());
+      Time.fixedDeltaTime = 1;
+      EngineHost.frame(600);
+      Time.fixedDeltaTime = 0.02f;
+      Game.click("LevelFinished(Clone)/Restart");
+      Game.until(() => Game.screen == "Play");
+      Game.win();
+      Game.frames(0.2f);
+      Assert.Equal(shown + 1, interstitials());
+    });
+  }
+
+  [Fact]
   public void settingsToggleMusicAndSoundsForGood() {
     Game.start();
     Game.click("Main/Settings");
@@ -271,6 +291,14 @@ public class GameFlowTest {
     Assert.True(Game.main.backgroundAudio.isPlaying);
     Game.click("Settings/Close");
     Assert.Equal("Start", Game.screen);
+  }
+
+  [Fact]
+  public void anErrorTheGameLogsReachesTheErrorReporter() {
+    Game.start();
+    Game.click("Main/Settings");
+    Game.click("Settings/RedeemCode"); // Batch is not set up: the game logs an error
+    Game.until(() => { lock (Game.backend.errorReports) return Game.backend.errorReports.Any(r => r.Contains("ERROR: Batch not initialized")); }, real: true);
   }
 
   [Fact]
