@@ -266,7 +266,7 @@ public class GameFlowTest {
       Time.fixedDeltaTime = 1;
       EngineHost.frame(600);
       Time.fixedDeltaTime = 0.02f;
-      Game.click("LevelFinished(Clone)/Restart");
+      Game.click("WonGO/Restart");
       Game.until(() => Game.screen == "Play");
       Game.win();
       Game.frames(0.2f);
@@ -295,10 +295,9 @@ public class GameFlowTest {
 
   [Fact]
   public void anErrorTheGameLogsReachesTheErrorReporter() {
-    Game.start();
-    Game.click("Main/Settings");
-    Game.click("Settings/RedeemCode"); // Batch is not set up: the game logs an error
-    Game.until(() => { lock (Game.backend.errorReports) return Game.backend.errorReports.Any(r => r.Contains("ERROR: Batch not initialized")); }, real: true);
+    Game.start("pony", prefs: () => PlayerPrefs.SetString("pony-unlockables", "akis_2")); // saved without its colour
+    Game.click("Start/Start"); // the pony's items: the game logs an error for the saved ones
+    Game.until(() => { lock (Game.backend.errorReports) return Game.backend.errorReports.Any(r => r.Contains("ERROR: Failed parsing PonyUnlockables")); }, real: true);
   }
 
   [Fact]
