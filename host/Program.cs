@@ -1,7 +1,8 @@
 /*
  * The host: does Unity's part for the game. Starts the local backend (stubs/Backend), points the settings at it,
- * registers the scenes (Scenes.cs), opens "Loader" (which loads "Main") and runs frames in real time (about 60 a second) while it reads
- * commands from stdin; each runs on the main thread between frames (README.md, "Start", lists them). The first
+ * registers the scenes (Scenes.cs), opens "Loader" (which loads "Main") and runs frames in real time (about 60 a
+ * second) while it reads commands from stdin; each runs on the main thread between frames (README.md, "Start", lists
+ * them). The first
  * argument picks the game data: plain (default), single, advanced, boat, firefighter or pony; `test LEVEL` opens
  * that level scene alone instead (the game's level test mode). End of input quits.
  */
