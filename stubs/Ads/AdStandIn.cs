@@ -1,7 +1,7 @@
 // Shared part of the ad SDK stand-ins (stubs/Ads/*, stubs/Android/*): stands in for the ad servers and the
 // full-screen/banner views of every ad network. Requests are recorded, answers come a frame later on the engine's
 // main thread. A network listed in ADS_NO_FILL (comma-separated names as in the AdNetwork enum or AdNetworkNames)
-// gets no fill: its loads fail.
+// gets no fill: its loads fail. The user closes the rewarded ads of a network listed in ADS_CLOSED_EARLY before the reward.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,8 +13,10 @@ namespace Stubs {
     public static readonly List<string> asked = new List<string>();
     static readonly Dictionary<string, GameObject> views = new Dictionary<string, GameObject>();
 
-    public static bool noFill(params string[] networks) {
-      foreach (var listed in (Environment.GetEnvironmentVariable("ADS_NO_FILL") ?? "").Split(','))
+    public static bool noFill(params string[] networks) => listedIn("ADS_NO_FILL", networks);
+
+    static bool listedIn(string variable, params string[] networks) {
+      foreach (var listed in (Environment.GetEnvironmentVariable(variable) ?? "").Split(','))
         foreach (var n in networks)
           if (norm(listed) != "" && norm(listed) == norm(n)) return true;
       return false;
@@ -34,7 +36,7 @@ namespace Stubs {
     }
 
     /// A full-screen ad: a frame later it opens (GameObject "<network> <kind> ad", a stdout line, `shown`), a frame
-    /// after that it closes by itself (`rewarded` for a rewarded ad, then `closed`).
+    /// after that it closes by itself (`rewarded` for a rewarded ad unless closed early, then `closed`).
     public static void show(string network, string kind, Action shown, Action closed, Action rewarded = null) {
       record(network, "show " + kind);
       later(() => {
@@ -44,7 +46,7 @@ namespace Stubs {
         shown?.Invoke();
         later(() => {
           Object.Destroy(go);
-          rewarded?.Invoke();
+          if (!listedIn("ADS_CLOSED_EARLY", network)) rewarded?.Invoke();
           closed?.Invoke();
         });
       });

@@ -42,6 +42,7 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if ((object) obj != null) Engine.destroyLater(obj, t); }
+		public static void DestroyImmediate(Object obj) { if ((object) obj != null) Engine.destroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) {
 			var go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go != null) go.transform.root.gameObject.sceneRef = Scenes.ddol;

@@ -1,7 +1,11 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Assets.Code;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.ObroVia;
+using com.beltelor.ObroVia.AdNetworks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -121,18 +125,57 @@ public class GameFlowTest {
   }
 
   [Fact]
+  public void aRewardedAdClosedBeforeTheRewardEndsUnwatched() {
+    Environment.SetEnvironmentVariable("ADS_CLOSED_EARLY", "revmob,inmobi");
+    try {
+      Game.start();
+      var ads = ObroVia.instance.ads.pureValue.get;
+      Func<string, AdNetwork, object> call = (name, network) =>
+        ads.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(AdNetwork) }).Invoke(ads, new object[] { network });
+      foreach (var network in new[] { AdNetwork.RevMob, AdNetwork.InMobi }) {
+        Game.until(() => (bool) call("isIncentivizedAvailable", network), real: true);
+        var watched = ((Option<Future<bool>>) call("showIncentivized", network)).get;
+        Game.until(() => watched.value.isDefined);
+        Assert.False(watched.pureValue.get, network.ToString());
+      }
+    } finally {
+      Environment.SetEnvironmentVariable("ADS_CLOSED_EARLY", null);
+    }
+  }
+
+  [Fact]
+  public void anInterstitialThatFailedToLoadIsAskedForAgainAtTheNextRefresh() {
+    Environment.SetEnvironmentVariable("ADS_NO_FILL", "superawesome");
+    try {
+      Game.start();
+      Func<int> loads = () => Stubs.AdStandIn.asked.Count(a => a == "SuperAwesome load placement 30002");
+      var before = loads();
+      Time.fixedDeltaTime = 1;
+      EngineHost.frame(61);
+      Time.fixedDeltaTime = 0.02f;
+      Game.frames(0.1f);
+      Assert.Equal(before + 1, loads());
+    } finally {
+      Environment.SetEnvironmentVariable("ADS_NO_FILL", null);
+    }
+  }
+
+  [Fact]
   public void aLevelOfTheWorldLoadsWithTheChosenCarAtTheStart() {
     Game.start();
     Game.toLevelSelect(car: 2);
     Assert.Equal("LevelSelect", Game.screen);
     Game.click("LevelSelect(Clone)/Grid/Button(Clone)[2]");
     Assert.Equal("LevelSelect", Game.screen);
+    Game.main.car.transform.rotation = Quaternion.Euler(0, 0, 30); // a car set up on a slope
     EngineHost.click(Game.find("LevelSelect(Clone)/Grid/Button(Clone)[1]"));
     Assert.True(Game.main.screens.loading.gameObject.activeSelf);
     Game.until(() => Game.screen == "Play");
     Assert.Equal("Farm Level 1", SceneManager.GetActiveScene().name);
     Assert.Equal("Truck(Clone)", car.carSprites.name);
     Assert.Equal(new Vector3(0, 2, 0), car.transform.position);
+    Game.frames(0.1f);
+    Assert.True((new Vector3(-1, -0.5f, 0) - car.carSprites.leftWheel.localPosition).magnitude < 0.001f); // the truck's piston wheel at rest
   }
 
   [Fact]

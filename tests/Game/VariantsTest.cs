@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Assets.Code;
+using Assets.Code.Utils;
 using Assets.Code.Models;
 using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
@@ -102,6 +104,16 @@ public class VariantsTest {
     Assert.Equal(180, body.rotation, 1);
     Game.frames(2);
     Assert.Equal(0, body.rotation, 1);
+
+    // Its looks given an animator: with no wheels to drive it, the frames go on without a fault.
+    var sprites = Game.find("Car(Clone)").GetComponent<BaseCar>().carSprites;
+    sprites.animator = sprites.gameObject.AddComponent<Animator>();
+    var faults = 0;
+    Application.LogCallback count = (message, trace, type) => { if (type == LogType.Exception) faults++; };
+    Application.logMessageReceivedThreaded += count;
+    Game.frames(0.2f);
+    Application.logMessageReceivedThreaded -= count;
+    Assert.Equal(0, faults);
   }
 
   [Fact]
@@ -222,5 +234,23 @@ public class VariantsTest {
     Assert.NotNull(GameObject.Find("Broken crate(Clone)"));
     Assert.NotNull(GameObject.Find("Barrel/Explosion"));
     Assert.False(Game.find("Props/Barrel").GetComponent<SpriteRenderer>().enabled);
+
+    // A hill generator with no coin interval or spacing places no coins and ends.
+    var hill = Game.find("Props/HillGenerator").GetComponent<HillGenerator>();
+    (hill.coinInterval, hill.coinSpacing, hill.coinCount) = (0, 0, 0);
+    Assert.True(Task.Run(hill.Start).Wait(2000));
+    // Water away from the origin, with a third pair of corners, is built in its own coordinates: raycasts that miss
+    // leave its surface at its start points' height, lowered.
+    var water = Object.Instantiate(Game.find("Level/Water"), new Vector3(20, 3, 0), Quaternion.identity).transform;
+    var generator = water.GetComponent<WaterMeshGenerator>();
+    foreach (var (name, along) in new[] { ("Start3", 0), ("End3", 10) }) {
+      var corner = new GameObject(name).transform;
+      corner.SetParent(water, false);
+      corner.localPosition = new Vector3(along, 0, 10);
+      if (along == 0) generator.startPoint3 = corner; else generator.endPoint3 = corner;
+    }
+    Game.frames(0.1f);
+    var vertices = water.GetComponent<MeshFilter>().mesh.vertices;
+    Assert.Equal((-generator.lowerTerrain, new Vector3(10, 0, 10)), (vertices[0].y, vertices[vertices.Length - 1]));
   }
 }

@@ -3,6 +3,7 @@ using System.Threading;
 using com.beltelor.LORVARELLib;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Functional;
+using Assets.Vendor.LORVARELLib.Concurrent;
 using Xunit;
 
 public class FutureTest {
@@ -57,5 +58,25 @@ public class FutureTest {
     new Thread(() => f.completeSuccess(3)).Start();
     Assert.True(done.Wait(5000));
     Assert.Equal(F.some(3), f.pureValue);
+  }
+
+  // Answers on a thread of its own, or keeps the callback to answer late.
+  class Executor : OtherThreadExecutor<int> {
+    public int answer;
+    public Act<int> late;
+    public void execute(Act<int> onSuccess, Act<Exception> onError) {
+      if (answer > 0) new Thread(() => onSuccess(answer)).Start(); else late = onSuccess;
+    }
+  }
+
+  [Fact]
+  public void aSyncOpReturnsTheAnswerAndTimesOutWithoutOneEvenAfterALateAnswer() {
+    var executor = new Executor { answer = 4 };
+    var op = new SyncOtherThreadOp<int>(executor, 100);
+    Assert.Equal(4, op.execute());
+    executor.answer = 0;
+    Assert.Throws<TimeoutException>(() => op.execute());
+    executor.late(5);
+    Assert.Throws<TimeoutException>(() => op.execute());
   }
 }

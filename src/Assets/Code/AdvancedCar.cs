@@ -137,7 +137,7 @@ namespace Assets.Code {
                 lastMoveTime = Time.time;
             }
             
-            if (flippedOver && Time.time - Math.Max(lastWheelCollision * Time.fixedDeltaTime, lastMoveTime) > cantMoveDelaySeconds) {
+            if (flippedOver && Time.time - Math.Max(Time.time - lastWheelCollision * Time.fixedDeltaTime, lastMoveTime) > cantMoveDelaySeconds) {
                 //won't be able to move
                 this.lost = true;
             }

@@ -35,7 +35,7 @@ namespace Assets.Code {
         public virtual bool disableCarAudio => false;
 
         public void updatePhysics(bool accelerate, bool goBack = false, float tilt = 0) {
-            updatePhysicsInner(accelerate && controlsActive, goBack, tilt);
+            updatePhysicsInner(accelerate && controlsActive, goBack && controlsActive, controlsActive ? tilt : 0);
             if (realPlayer) {
                 _wheelTouch.value = wheelTouchSprite;
                 wheelTouchSprite = F.none<Sprite>();

@@ -42,10 +42,10 @@ namespace Assets.Code
                 var bounds = new Bounds(car.transform.position, Vector3.zero);
                 foreach (var r in renderers) {
                     // Each sprite's world size is its pixel rect divided by pixelsPerUnit, times
-                    // the world x scale. For example, 200 px at 100 ppu with scale 30 gives width
+                    // the world scale. For example, 200 px at 100 ppu with scale 30 gives width
                     // 60.
                     var width = r.sprite.rect.width / r.sprite.pixelsPerUnit * r.transform.lossyScale.x;
-                    var height = r.sprite.rect.height / r.sprite.pixelsPerUnit * r.transform.lossyScale.x;
+                    var height = r.sprite.rect.height / r.sprite.pixelsPerUnit * r.transform.lossyScale.y;
                     var b = new Bounds(r.transform.position, new Vector3(width, height));
                     bounds.Encapsulate(b);
                 }

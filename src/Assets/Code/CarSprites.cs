@@ -109,7 +109,7 @@ namespace Assets.Code
             if (car == null) return;
             leftSprite?.onLateUpdate(wheelPositionsLocked);
             rightSprite?.onLateUpdate(wheelPositionsLocked);
-            if (animator) {
+            if (animator && hasWheels) {
                 // Example: an angular velocity of 360 degrees per second with animatorSpeedRatio
                 // 0.01 sets the animator speed to 3.6.
                 float speed = car.leftWheel.angularVelocity;

@@ -20,8 +20,8 @@ namespace Assets.Code
 			this.carWheel = carWheel;
 			this.car = car;
 			initialPos = transform.localPosition;
-			initialPhysicsPos = currentWheelRelativePos();
-			spriteToRealDiff = transform.localPosition - currentWheelRelativePos();
+			initialPhysicsPos = car.body.transform.worldToLocalMatrix.MultiplyVector(currentWheelRelativePos());
+			spriteToRealDiff = transform.localPosition - initialPhysicsPos;
 		}
 
 		public virtual void rotateWheelsInMenu(float ammount) {

@@ -112,6 +112,7 @@ namespace Assets.Code.Pony
         {
             ponyAnimation.use2Colors = true;
             resetSlots(ponyAnimation);
+            inactiveEyes.Clear();
 
             var skeletonSlots = ponyAnimation.Skeleton.Slots;
             var bodySlots = new List<Slot>();

@@ -198,16 +198,17 @@ namespace Assets.Code.Screens {
       initialized = true;
 
       levelGO = GameObject.Find("Level");
-      level = levelGO.GetComponent<Level>();
-      finishDelaySeconds = level.useFinishDelay ? level.finishDelaySeconds : 0.5f;
 
       var startPos = GameObject.Find("Level/Start Position");
 		
       if (levelGO == null || startPos == null) {
         Log.error($"Can't initialize level. [scene name={SceneManager.GetActiveScene().name}]" +
                   $"[levelGO={levelGO}][startPos={startPos}]");
+        initialized = false;
         return this;
       }
+      level = levelGO.GetComponent<Level>();
+      finishDelaySeconds = level.useFinishDelay ? level.finishDelaySeconds : 0.5f;
         
       // Starting values
       onShake = new Subject<Unit>();
@@ -386,7 +387,7 @@ namespace Assets.Code.Screens {
         int count = 0;
         int soundId = sound.GetInstanceID();
         activeCollisionSounds.TryGetValue(soundId, out count);
-        if ((intensity < 8 && count < 1) || count < 4) {
+        if (intensity < 8 ? count < 1 : count < 4) {
           count++;
           var snd = sound.play(1);
           if (intensity < 8) snd.volume *= intensity / 8;

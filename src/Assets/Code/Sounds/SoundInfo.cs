@@ -26,7 +26,7 @@ namespace Assets.Code.Sounds
                 volume:Random.Range(volumeRange.min, volumeRange.max) * volume
                 );
 
-            var duration = source.clip.length;
+            var duration = source.clip.length / Mathf.Abs(source.pitch);
             Destroy(source.gameObject, duration + 0.1f);
 
             return source;

@@ -15,6 +15,10 @@ namespace Assets.Code.Spine {
       animation.UpdateLocal += update;
     }
 
+    void OnDestroy() {
+      animation.UpdateLocal -= update;
+    }
+
     void update(SkeletonRenderer renderer) {
       var dt = timeScale * UnityEngine.Time.deltaTime;
       state.Update(dt);

@@ -21,7 +21,7 @@ namespace Assets.Code.Spine {
     void refresh() {
       Material origMat;
       // Get mesh and material.
-      mf.mesh = atlasAsset.GenerateMesh(atlasRegion, null, out origMat);
+      mf.mesh = atlasAsset.GenerateMesh(atlasRegion, mf.mesh, out origMat);
       SpineHelpers.setMesh2Colors(mf.mesh, color1, color2);
 
       if (origMat != null && materialPrototype != null) {

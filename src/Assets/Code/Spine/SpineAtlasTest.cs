@@ -24,9 +24,9 @@ namespace Assets.Code.Spine {
       var pixels = tex.GetPixels32();
 
       var x = (int) (region.u * tex.width);
-      var y = (int) (region.v * tex.width);
+      var y = (int) (region.v * tex.height);
       var w = (int) (region.u2 * tex.width);
-      var h = (int) (region.v2 * tex.width);
+      var h = (int) (region.v2 * tex.height);
 
       for (var i = x; i < w; i++) {
         for (var j = h; j < y; j++) {

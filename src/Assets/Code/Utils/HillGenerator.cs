@@ -32,7 +32,7 @@ namespace Assets.Code.Utils {
         }
 
         public void Start() {
-            if (!Application.isPlaying) return;
+            if (!Application.isPlaying || coinInterval + coinSpacing * coinCount <= 0) return;
             float x = 0;
             while (x < size * scale.x) {
                 x+= coinInterval;

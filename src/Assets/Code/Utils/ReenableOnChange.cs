@@ -6,7 +6,8 @@ using UnityEngine;
 namespace Assets.Code.Utils {
 	public class ReenableOnChange : MonoBehaviour {
 		protected static void destroySafe(Object obj) {
-			Object.Destroy(obj);
+			if (Application.isPlaying) Object.Destroy(obj);
+			else Object.DestroyImmediate(obj);
 		}
 	}
 }

@@ -107,12 +107,12 @@ namespace Assets.Code.Utils
             if (startPoint3 != null)
             {
                 var startPoint3Local = startPoint3.localPosition;
-                var endPoint3World = endPoint3.position;
+                var endPoint3Local = endPoint3.localPosition;
                 var z = (startPointLocal2 - startPoint3Local).magnitude;
                 nodes.Add(startPointLocal2);
                 nodes.Add(startPoint3Local);
                 nodes.Add(endPointLocal2);
-                nodes.Add(endPoint3World);
+                nodes.Add(endPoint3Local);
 
                 uvs.Add(new Vector2(0, 0));
                 uvs.Add(new Vector2(0, z * textureScale.y));
@@ -154,6 +154,7 @@ namespace Assets.Code.Utils
 
         private float getY(Vector3 point)
         {
+            point += transform.position;
             var localPoint = (Vector2) (point + Vector3.up * raycastOffset);
             var localEndpoint = localPoint - Vector2.up * raycastLength;
 

@@ -20,7 +20,8 @@ namespace Assets.Code.Utils
         internal void OnEnable() { init(); }
         internal void OnDisable()
         {
-            Destroy(mesh);
+            if (Application.isPlaying) Destroy(mesh);
+            else DestroyImmediate(mesh);
             nodes = null;
             uvs = null;
             triangles = null;

@@ -1,6 +1,7 @@
 /*
  * Blocks the calling thread until an OtherThreadExecutor reports a result or an error through its
- * callbacks, or until timeoutMs passes. It then rethrows the error or returns the result.
+ * callbacks, or until timeoutMs passes. It then rethrows the error or returns the result; a timeout
+ * throws a TimeoutException.
  */
 using System;
 using System.Threading;
@@ -21,6 +22,8 @@ namespace Assets.Vendor.LORVARELLib.Concurrent
         }
 
         public A execute() {
+            evt.Reset();
+            completedException = null;
             executor.execute(a => {
                 result = a;
                 evt.Set();
@@ -28,9 +31,7 @@ namespace Assets.Vendor.LORVARELLib.Concurrent
                 completedException = err;
                 evt.Set();
             });
-            // The WaitOne return value is not checked. After a timeout with no callback, result is
-            // whatever it already holds, which is default(A) on a fresh op.
-            evt.WaitOne(timeoutMs);
+            if (!evt.WaitOne(timeoutMs)) throw new TimeoutException();
             if (completedException != null) throw completedException;
             return result;
         }

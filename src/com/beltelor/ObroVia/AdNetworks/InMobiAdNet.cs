@@ -115,13 +115,19 @@ namespace com.beltelor.ObroVia.AdNetworks {
               if (!incentivized.ready) return Future.successful(false);
               
               return Future.a<bool>(p => {
-                // Check if reward was completed.
-                Action onRewardCompleted = null;
+                // Check if reward was completed before the ad was dismissed.
+                Action onRewardCompleted = null, onDismissed = null;
                 onRewardCompleted = () => {
-                  p.completeSuccess(true);
+                  p.tryCompleteSuccess(true);
                   data.incentivizedListener.adRewardActionCompleted -= onRewardCompleted;
                 };
+                onDismissed = () => {
+                  p.tryCompleteSuccess(false);
+                  data.incentivizedListener.adRewardActionCompleted -= onRewardCompleted;
+                  data.incentivizedListener.adDismissed -= onDismissed;
+                };
                 data.incentivizedListener.adRewardActionCompleted += onRewardCompleted;
+                data.incentivizedListener.adDismissed += onDismissed;
                 
                 // Show the ad
                 incentivized.show();

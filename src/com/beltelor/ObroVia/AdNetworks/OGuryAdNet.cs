@@ -48,6 +48,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
             Action onAdFound = () => future.tryCompleteSuccess(true);
             Action onAdNotFound = () => future.tryCompleteSuccess(false);
             WithDelay(data.cfg.maxWaitForAdSeconds, () => {
+              if (future.value.isDefined) return;
               ObroVia.instance.analytics.Event(
                 "ogury", "fetch-expired", data.cfg.maxWaitForAdSeconds.ToString()
               );

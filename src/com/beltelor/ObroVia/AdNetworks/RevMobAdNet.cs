@@ -94,8 +94,10 @@ namespace com.beltelor.ObroVia.AdNetworks {
           return new IncentivizedFns(
             NETWORK, hasRewarded,
             () => {
-              var future =
-                data.callbacks.incentivizedFinished.toFuture().map(_ => true);
+              var future = Future.a<bool>(p => {
+                data.callbacks.incentivizedFinished.toFuture().onSuccess(_ => p.tryCompleteSuccess(true));
+                data.callbacks.incentivizedClosed.toFuture().onSuccess(_ => p.tryCompleteSuccess(false));
+              });
               rewarded.ShowRewardedVideo();
               hasRewarded.value = false;
               rewarded = data.revmob.CreateRewardedVideo();

@@ -44,6 +44,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
     
     public void AdDidFail(string revMobAdType) {
       log("AdDidFail", revMobAdType);
+      if (revMobAdType == RevMobConsts.REWARDED_VIDEO) _incentivizedClosed.push(F.unit);
     }
 
     public void AdDisplayed(string revMobAdType) {
@@ -60,6 +61,8 @@ namespace com.beltelor.ObroVia.AdNetworks {
       log("UserClosedTheAd", revMobAdType);
       if (RevMobConsts.isInterstitial(revMobAdType))
         _interstitialClosed.push(F.unit);
+      else if (revMobAdType == RevMobConsts.REWARDED_VIDEO)
+        _incentivizedClosed.push(F.unit);
     }
 
     public void VideoNotCompletelyLoaded() {  
@@ -85,6 +88,8 @@ namespace com.beltelor.ObroVia.AdNetworks {
 
     private readonly Subject<Unit> _incentivizedFinished = new Subject<Unit>();
     public IObservable<Unit> incentivizedFinished => _incentivizedFinished;
+    private readonly Subject<Unit> _incentivizedClosed = new Subject<Unit>();
+    public IObservable<Unit> incentivizedClosed => _incentivizedClosed;
 
     public void RewardedVideoCompleted() {
       log("RewardedVideoCompleted", "");

@@ -161,7 +161,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
       return new InterstitialFns(
         NETWORK,
         new RefreshInterstitialFn(() => {
-          var refresh = interstitialFOpt.fold(true, f => f.value.fold(false, _ => _.isError));
+          var refresh = interstitialFOpt.fold(true, f => f.value.fold(false, _ => _.isError || _.toOption.flatten().isEmpty));
           if (refresh) interstitialFOpt = createAd().some();
         }),
         new ShowInterstitialFn(() => Future.successful(
