@@ -1,7 +1,8 @@
 // Shared part of the ad SDK stand-ins (stubs/Ads/*, stubs/Android/*): stands in for the ad servers and the
 // full-screen/banner views of every ad network. Requests are recorded, answers come a frame later on the engine's
 // main thread. A network listed in ADS_NO_FILL (comma-separated names as in the AdNetwork enum or AdNetworkNames)
-// gets no fill: its loads fail. The user closes the rewarded ads of a network listed in ADS_CLOSED_EARLY before the reward.
+// gets no fill: its loads fail. The user closes the rewarded ads of a network listed in ADS_CLOSED_EARLY before the
+// reward.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

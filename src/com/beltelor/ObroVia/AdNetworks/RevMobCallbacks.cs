@@ -44,7 +44,6 @@ namespace com.beltelor.ObroVia.AdNetworks {
     
     public void AdDidFail(string revMobAdType) {
       log("AdDidFail", revMobAdType);
-      if (revMobAdType == RevMobConsts.REWARDED_VIDEO) _incentivizedClosed.push(F.unit);
     }
 
     public void AdDisplayed(string revMobAdType) {
