@@ -1,184 +1,225 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using com.beltelor.ObroVia.Config;
-using com.beltelor.LORVARELLib.Android;
-using com.beltelor.LORVARELLib.Android.Ads;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
-using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
-using Coroutine = com.beltelor.LORVARELLib.Concurrent.Coroutine;
 
 namespace com.beltelor.ObroVia.AdNetworks {
-    public struct AdNetworkSignals {
-        public static readonly AdNetworkSignals empty
-            = new AdNetworkSignals(disableUiInput: RxRef.a(false), disableGameSound: RxRef.a(false));
+    interface IAdNetworkProvider {
+        AdNetwork network { get; }
+        Option<BannerFns> bannerFns { get; }
+        Option<InterstitialFns> interstitialFns { get; }
+        Option<IncentivizedFns> incentivizedFns { get; }
+        Option<LorvarelOfferwall> offerwall { get; }
+        AdNetworkSignals signals { get; }
+    }
 
-        public readonly IRxVal<bool> disableUiInput;
-        public readonly IRxVal<bool> disableGameSound;
+    sealed class AdNetworkProvider : IAdNetworkProvider {
+        public interface
+            IFactory { Option<IAdNetworkProvider> create(LORVARELConfig cfg); }
 
-        public AdNetworkSignals(IRxVal<bool> disableUiInput, IRxVal<bool> disableGameSound) {
-            this.disableUiInput = disableUiInput;
-            this.disableGameSound = disableGameSound;
+        public class Factory<Data> : IFactory {
+            public readonly AdNetwork adNetwork;
+            public readonly IEnumerable<RuntimePlatform> supportedPlatforms;
+            public readonly Fn<LORVARELConfig, Option<InitializerData>> initializer;
+            public readonly Option<CreateBannerFns> setupBanners;
+            public readonly Option<Fn<Data, InterstitialFns>> setupInterstitials;
+            public readonly Option<Fn<Data, IncentivizedFns>> setupIncentivized;
+            public readonly Option<Fn<Data, LorvarelOfferwall>> setupOfferwall;
+
+            public delegate BannerFns CreateBannerFns(
+                Data data,
+                BannerCfg.Type type
+            );
+
+            public struct InitializerData {
+                public readonly Data data;
+                public readonly AdNetworkSignals signals;
+
+                public InitializerData(Data data, AdNetworkSignals signals) {
+                    this.data = data;
+                    this.signals = signals;
+                }
+            }
+
+            public Factory(
+                AdNetwork adNetwork,
+                IEnumerable<RuntimePlatform> supportedPlatforms,
+                Fn<LORVARELConfig, Option<InitializerData>> initializer,
+                CreateBannerFns setupBanners = null,
+                Fn<Data, InterstitialFns> setupInterstitials = null,
+                Fn<Data, IncentivizedFns> setupIncentivized = null,
+                Fn<Data, LorvarelOfferwall> setupOfferwall = null
+            ) {
+                this.adNetwork = adNetwork;
+                this.supportedPlatforms = supportedPlatforms;
+                this.initializer = initializer;
+                this.setupBanners = F.opt(setupBanners);
+                this.setupInterstitials = F.opt(setupInterstitials);
+                this.setupIncentivized = F.opt(setupIncentivized);
+                this.setupOfferwall = F.opt(setupOfferwall);
+            }
+
+            public Factory (
+                AdNetwork adNetwork,
+                IEnumerable<RuntimePlatform> supportedPlatforms,
+                Fn<LORVARELConfig, InitializerData> initializer,
+                CreateBannerFns setupBanners = null,
+                Fn<Data, InterstitialFns> setupInterstitials = null,
+                Fn<Data, IncentivizedFns> setupIncentivized = null,
+                Fn<Data, LorvarelOfferwall> setupOfferwall = null
+            ) : this(
+                adNetwork: adNetwork, supportedPlatforms: supportedPlatforms,
+                initializer: config => F.some(initializer(config)),
+                setupBanners: setupBanners,
+                setupInterstitials: setupInterstitials,
+                setupIncentivized: setupIncentivized,
+                setupOfferwall: setupOfferwall
+            ) { }
+
+            public Option<IAdNetworkProvider> create(LORVARELConfig cfg) {
+                if (!supportedPlatforms.Contains(Application.platform)) {
+                    Log.info($"Ad network provider {adNetwork} is not supported on platform {Application.platform}.");
+                    return F.none<IAdNetworkProvider>();
+                }
+                var enabled = cfg.forceInitAdNetworks.networks.Contains(adNetwork);
+                var bannerType = cfg.adNetBannerType(adNetwork).orElse(
+                    setupBanners.filter(_ => DConsole.enabled).map(_ => BannerCfg.Type.Bottom)
+                );
+                checkIfSubsystemIsSupported("banners", ref bannerType, _ => _.isDefined, F.none<BannerCfg.Type>(), setupBanners);
+                var interstitialsEnabled =
+                    (setupInterstitials.isDefined && DConsole.enabled) || cfg.adNetInterstitialsEnabled(adNetwork);
+                checkIfSubsystemIsSupported("interstitials", ref interstitialsEnabled, setupInterstitials);
+                var incentivizedEnabled =
+                    (setupIncentivized.isDefined && DConsole.enabled) || cfg.adNetIncentivizedEnabled(adNetwork);
+                checkIfSubsystemIsSupported("incentivized", ref incentivizedEnabled, setupIncentivized);
+                var offerwallEnabled =
+                    (setupOfferwall.isDefined && DConsole.enabled) || cfg.adNetOfferwallEnabled(adNetwork);
+                checkIfSubsystemIsSupported("offerwall", ref offerwallEnabled, setupOfferwall);
+
+                enabled |= bannerType.isDefined;
+                enabled |= interstitialsEnabled;
+                enabled |= incentivizedEnabled;
+                enabled |= offerwallEnabled;
+                if (!enabled) {
+                    if (Log.isDebug) Log.rdebug(
+                        $"{adNetwork} not setting up: " +
+                        $"{nameof(bannerType)}={bannerType} " +
+                        $"{nameof(interstitialsEnabled)}={interstitialsEnabled} " +
+                        $"{nameof(incentivizedEnabled)}={incentivizedEnabled} " +
+                        $"{nameof(offerwallEnabled)}={offerwallEnabled}"
+                    );
+                    return F.none<IAdNetworkProvider>();
+                }
+                
+                try {
+                    return initializer(cfg).map(
+                        (initData) => {
+                            var banners = bannerType.flatMap(
+                                type => setupBanners.map(setup => setup(initData.data, type))
+                            );
+                            var interstitials = createAdFunctions(interstitialsEnabled, setupInterstitials, initData.data);
+                            var incentivized = createAdFunctions(incentivizedEnabled, setupIncentivized, initData.data);
+                            var offerwall = createAdFunctions(offerwallEnabled, setupOfferwall, initData.data)
+                                .map(wrapOfferwallFns);
+                            IAdNetworkProvider result = new AdNetworkProvider(
+                                adNetwork, banners, interstitials, incentivized, offerwall, signals: initData.signals
+                            );
+                            if (Log.isDebug) Log.rdebug($"Setup complete: {result}");
+                            return result;
+                        }
+                    );
+                }
+                catch (Exception e) {
+                    Log.error($"Error while creating {adNetwork}, skipping", e);
+                    return F.none<IAdNetworkProvider>();
+                }
+            }
+
+            LorvarelOfferwall wrapOfferwallFns(LorvarelOfferwall ow) {
+                var analytics = ObroVia.instance.analytics;
+                return ow.withFns(
+                    ow.fns.map(
+                        gameHandled => new GameHandledOfferwallFns(
+                            network: gameHandled.network, isReady: gameHandled.isReady,
+                            show: () => {
+                                gameHandled.show();
+                                analytics.Event(
+                                    category: "offerwall", action: $"show-{adNetwork}",
+                                    label: gameHandled.isReady.value ? "ready" : "not-ready"
+                                );
+                            }
+                        ),
+                        sdkHandled => new SdkHandledOfferwallFns(
+                            network: sdkHandled.network,
+                            enable: () => {
+                                sdkHandled.enable();
+                                analytics.Event("offerwall", "sdk-enable", AdNetworkNames.name(adNetwork));
+                            },
+                            disable: () => {
+                                sdkHandled.disable();
+                                analytics.Event("offerwall", "sdk-disable", AdNetworkNames.name(adNetwork));
+                            }
+                        )
+                    ));
+            }
+
+            void checkIfSubsystemIsSupported<Value, SetupFns>(
+                string subsystemName, ref Value value, Fn<Value, bool> checkIfEnabled,
+                Value disabledValue, Option<SetupFns> setupFns
+            ) {
+                if (checkIfEnabled(value) && setupFns.isEmpty) {
+                    Log.error(
+                        $"[{adNetwork}] {subsystemName} system is enabled (value={value}), " +
+                        $"however the ad network does not support them!"
+                    );
+                    value = disabledValue;
+                }
+            }
+
+            void checkIfSubsystemIsSupported<A>(
+                string subsystemName, ref bool isEnabled, Option<A> setupFns
+            ) { checkIfSubsystemIsSupported(subsystemName, ref isEnabled, _ => _, false, setupFns); }
+
+            static Option<AdFunctions> createAdFunctions<AdFunctions>(bool isEnabled, Option<Fn<Data, AdFunctions>> setupFns, Data data) {
+                return isEnabled ? setupFns.map(f => f(data)) : F.none<AdFunctions>();
+            }
         }
 
-        public override string ToString() => $"{GetType().Name}[" +
-            $"{nameof(disableUiInput)}: {disableUiInput}, " +
-            $"{nameof(disableGameSound)}: {disableGameSound}" +
+        public AdNetwork network { get; }
+        public Option<BannerFns> bannerFns { get; }
+        public Option<InterstitialFns> interstitialFns { get; }
+        public Option<IncentivizedFns> incentivizedFns { get; }
+        public Option<LorvarelOfferwall> offerwall { get; }
+        public AdNetworkSignals signals { get; }
+
+        public AdNetworkProvider(
+            AdNetwork network,
+            Option<BannerFns> bannerFns,
+            Option<InterstitialFns> interstitialFns,
+            Option<IncentivizedFns> incentivizedFns,
+            Option<LorvarelOfferwall> offerwall,
+            AdNetworkSignals signals
+        ) {
+            this.network = network;
+            this.bannerFns = bannerFns;
+            this.interstitialFns = interstitialFns;
+            this.incentivizedFns = incentivizedFns;
+            this.offerwall = offerwall;
+            this.signals = signals;
+        }
+
+        public override string ToString() => $"{GetType().Name}[\n" +
+            $"  {nameof(network)}: {network}, \n" +
+            $"  {nameof(bannerFns)}: {bannerFns}, \n" +
+            $"  {nameof(interstitialFns)}: {interstitialFns}, \n" +
+            $"  {nameof(incentivizedFns)}: {incentivizedFns}, \n" +
+            $"  {nameof(offerwall)}: {offerwall}, \n" +
+            $"  {nameof(signals)}: {signals}\n" +
             "]";
-    }
-
-    public static class AdNetworkSignalsExts {
-        public static AdNetworkSignals fold(this IEnumerable<AdNetworkSignals> signals) {
-            var disableGameSound = signals.Select(_ => _.disableGameSound).anyOf(initial: true);
-            var disableUiInput = signals.Select(_ => _.disableUiInput).anyOf(initial: true);
-            return new AdNetworkSignals(disableUiInput: disableUiInput, disableGameSound: disableGameSound);
-        }
-    }
-
-    class AdNetworkProviderHelpers {
-        public static readonly bool[] bools = { true, false };
-
-        public static readonly BannerCfg.Type[] bannerTypes = { BannerCfg.Type.Top, BannerCfg.Type.Bottom };
-
-        public static bool isTablet {get {
-            if (Application.platform == RuntimePlatform.Android) return AndroidActivity.isTablet;
-            // https://answers.unity3d.com/questions/1089003/how-can-i-determine-if-the-current-tablet-is-a-smal.html
-            // For Android, Unity uses a default value of 160dp for the DPI
-            // when Android.util.DisplayMetrics.xdpi or Android.util.DisplayMetrics.ydpi is 0.
-            // https://docs.unity3d.com/ScriptReference/Screen-dpi.html
-            var w = Screen.width / Screen.dpi;
-            var h = Screen.height / Screen.dpi;
-            var size = Mathf.Sqrt(w * w + h * h);
-            if (Log.isDebug) Log.rdebug(
-                $"isTablet: w={Screen.width} h={Screen.height} xdpi={Screen.dpi} ydpi={Screen.dpi} " +
-                $"size={size} divw={w} divh={h}"
-            );
-            return size >= 6;
-        } }
-
-        public static void log<A>(AdNetwork network, string prefix, A a) {
-            if (Log.isDebug) Log.rdebug($"{network}|{prefix}: {a}");
-        }
-
-        public static Action<A> logger<A>(AdNetwork network, string prefix) { return a => log(network, prefix, a); }
-
-        public static void log0(AdNetwork network, string prefix) {
-            if (Log.isDebug) Log.rdebug($"{network}|{prefix}");
-        }
-
-        public static Action logger0(AdNetwork network, string prefix) { return () => log0(network, prefix); }
-
-        public static AdNetworkProvider.Factory<Data>.InitializerData
-            createData<Data>(Data empty) {
-            return new AdNetworkProvider.Factory<Data>.InitializerData(empty, AdNetworkSignals.empty);
-        }
-
-        public static AdNetworkProvider.Factory<Data>.InitializerData
-            createData<Data>(Data empty, AdNetworkSignals signals) {
-            return new AdNetworkProvider.Factory<Data>.InitializerData(empty, signals);
-        }
-
-        public static Tpl<IRxVal<bool>, Coroutine> intervalChecker(
-            Fn<bool> check,
-            float delayS = 1.0f, float multiplier = 2.0f, float maxDelayS = 60.0f
-        ) {
-            var rx = RxRef.a(false);
-            var coroutine = ASync.StartCoroutine(
-                intervalCheckerCoroutine(rx, check, delayS: delayS, multiplier: multiplier, maxDelayS: maxDelayS)
-            );
-            return F.t((IRxVal<bool>) rx, coroutine);
-        }
-
-        static IEnumerator intervalCheckerCoroutine(
-            IRxRef<bool> rx, Fn<bool> check, float delayS, float multiplier, float maxDelayS
-        ) {
-            var waitWhenHasAd = new WaitForSeconds(1.0f);
-            var currentDelay = delayS;
-            var currentIdx = 0;
-            while (true) {
-                currentIdx++;
-                if (check()) {
-                    rx.value = true;
-                    currentIdx = 0;
-                    yield return waitWhenHasAd;
-                }
-                else {
-                    rx.value = false;
-                    yield return new WaitForSeconds(currentDelay);
-                }
-                currentDelay = System.Math.Min(delayS * multiplier * currentIdx, maxDelayS);
-            }
-        }
-
-        public static void registerBannerDConsole(
-            DConsoleRegistrar r, string name, Fn<StandardBanner> create
-        ) {
-            StandardBanner banner = null;
-            var hasBanner = new HasObjFn<StandardBanner>(() => F.opt(banner));
-            r.register(
-                $"Create {name}",
-                () => banner = create()
-            );
-            r.register($"Load {name}", hasBanner, _ => _.load());
-            foreach (var b in bools) {
-                r.register($"{name} visible={b}", hasBanner, ban => ban.setVisibility(b));
-            }
-            r.register($"Destroy {name}", hasBanner, _ => {
-                _.destroy();
-                banner = null;
-            });
-        }
-
-        public static void registerInterstitialDConsole(
-            DConsoleRegistrar r, string name, Fn<StandardInterstitial> create
-        ) {
-            StandardInterstitial interstitial = null;
-            var hasInterstitial = new HasObjFn<StandardInterstitial>(() => F.opt(interstitial));
-            r.register(
-                $"Create {name}",
-                () => interstitial = create()
-            );
-            r.register($"Load {name}", hasInterstitial, _ => _.load());
-            r.register($"{name} ready?", hasInterstitial, _ => _.ready);
-            r.register($"Show {name}", hasInterstitial, _ => _.show());
-        }
-
-        public static BannerFns standardBannerFns(
-            AdNetwork NETWORK, StandardBanner banner, Fn<bool> getBannerLoaded
-        ) {
-            return new BannerFns(
-                NETWORK,
-                show: () => {
-                    var result = getBannerLoaded();
-                    if (result) banner.setVisibility(true);
-                    return result;
-                },
-                hide: () => banner.setVisibility(false)
-            );
-        }
-
-        public static InterstitialFns standardInterstitialFns(
-            AdNetwork NETWORK, StandardInterstitial interstitial
-        ) {
-            return new InterstitialFns(
-                NETWORK,
-                refresh: () => {
-                    if (!interstitial.ready) interstitial.load();
-                },
-                show: () => {
-                    if (interstitial.ready) {
-                        interstitial.show();
-                        interstitial.load();
-                        return Future.successful(true);
-                    }
-                    return Future.successful(false);
-                }
-            );
-        }
     }
 }
