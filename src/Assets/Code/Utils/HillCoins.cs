@@ -21,7 +21,7 @@ namespace Assets.Code.Utils {
             if (camPos > lastGenerated - frameSize) {
                 var currentX = lastGenerated;
                 currentX += interval;
-                for (int X = 0; X < count; X++) {
+                for (int i = 0; i < count; i++) {
                     currentX += spacing;
                     putCoin(new Vector2(currentX, (float) generator.hillFunctionScaled(currentX) + coinOffset));
                 }
@@ -30,8 +30,8 @@ namespace Assets.Code.Utils {
         }
 
         private void putCoin(Vector2 pos) {
-            GameObject cativa = Instantiate(coinPrefab);
-            cativa.transform.position = pos;
+            GameObject coin = Instantiate(coinPrefab);
+            coin.transform.position = pos;
         }
     }
 }

@@ -44,8 +44,8 @@ namespace Assets.Code.Utils {
         }
 
         private void putCoin(Vector2 pos) {
-            GameObject cativa = Instantiate(coinPrefab);
-            cativa.transform.position = pos;
+            GameObject coin = Instantiate(coinPrefab);
+            coin.transform.position = pos;
         }
 
         public double hillFunction(double x) {
