@@ -21,23 +21,23 @@ namespace Assets.Code.Utils {
                     if (i != segments) seg = Object.Instantiate(body);
 
                     if (i == 1) {
-                        var d1 = seg.gameObject.AddComponent<HingeJoint2D>();
-                        d1.autoConfigureConnectedAnchor = false;
-                        d1.anchor      = pos;
-                        d1.connectedAnchor      = startPoint.position;
+                        var startJoint = seg.gameObject.AddComponent<HingeJoint2D>();
+                        startJoint.autoConfigureConnectedAnchor = false;
+                        startJoint.anchor      = pos;
+                        startJoint.connectedAnchor      = startPoint.position;
                     } else {
-                        var d2 = seg.gameObject.AddComponent<HingeJoint2D>();
-                        d2.autoConfigureConnectedAnchor = false;
-                        d2.connectedBody   = last;
-                        d2.anchor      = pos;
-                        d2.connectedAnchor      = anchor;
+                        var joint = seg.gameObject.AddComponent<HingeJoint2D>();
+                        joint.autoConfigureConnectedAnchor = false;
+                        joint.connectedBody   = last;
+                        joint.anchor      = pos;
+                        joint.connectedAnchor      = anchor;
                     }
                     
                     if (i == segments) {
-                        var d3 = seg.gameObject.AddComponent<HingeJoint2D>();
-                        d3.autoConfigureConnectedAnchor = false;
-                        d3.anchor      = anchor;
-                        d3.connectedAnchor      = endPoint.position;
+                        var endJoint = seg.gameObject.AddComponent<HingeJoint2D>();
+                        endJoint.autoConfigureConnectedAnchor = false;
+                        endJoint.anchor      = anchor;
+                        endJoint.connectedAnchor      = endPoint.position;
                     }
                     seg.transform.SetParent(body.transform.parent, false);
                     last = seg;

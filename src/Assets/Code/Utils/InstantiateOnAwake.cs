@@ -9,12 +9,12 @@ namespace Assets.Code.Utils {
 		public GameObject toInstantiate;
 
 		void Awake () {
-			GameObject gameObject = Instantiate(toInstantiate);
+			GameObject instance = Instantiate(toInstantiate);
 			// Parenting first makes the copied local values describe the same place.
-			gameObject.transform.parent = transform.parent;
-			gameObject.transform.localPosition = transform.localPosition;
-			gameObject.transform.localRotation = transform.localRotation;
-			gameObject.transform.localScale = transform.localScale;
+			instance.transform.parent = transform.parent;
+			instance.transform.localPosition = transform.localPosition;
+			instance.transform.localRotation = transform.localRotation;
+			instance.transform.localScale = transform.localScale;
 		}
 	}
 }
