@@ -84,9 +84,9 @@ namespace Assets.Code.Utils {
 
             if (collision.gameObject.layer == 9 || collision.gameObject.layer == 8 ) {
                 lastTrigger = Time.time;
-                var b = behaviour.GetComponents<MonoBehaviour>();
-                foreach (var bb in b) {
-                    bb.enabled = true;
+                var behaviours = behaviour.GetComponents<MonoBehaviour>();
+                foreach (var b in behaviours) {
+                    b.enabled = true;
                 }
             }
         }

@@ -65,8 +65,8 @@ namespace Assets.Code.Utils
                     var p1 = line[line.Count - 1];
                     var p0 = line[line.Count - 2];
 
-                    var dot = Vector3.Angle(p1 - p0, normal - p1);
-                    if (dot < angleThreshold)
+                    var angle = Vector3.Angle(p1 - p0, normal - p1);
+                    if (angle < angleThreshold)
                     {
                         line.RemoveAt(line.Count - 1);
                         lineT.RemoveAt(lineT.Count - 1);
