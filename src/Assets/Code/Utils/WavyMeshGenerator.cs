@@ -67,8 +67,7 @@ namespace Assets.Code.Utils
                 floats[0] = 0f;
                 for (var j = 0; j < pathVerts.Count - 1; j++)
                 {
-                    var len = Vector2.Distance(pathVerts[j], pathVerts[j + 1]);
-                    length += len;
+                    length += Vector2.Distance(pathVerts[j], pathVerts[j + 1]);
                     floats[j + 1] = length;
                 }
 
@@ -139,21 +138,20 @@ namespace Assets.Code.Utils
 
             var localY = y * (lines.Length - 1);
 
-            var _aboveLineIndex = Mathf.FloorToInt(localY);
-            localY -= _aboveLineIndex;
+            var index = Mathf.FloorToInt(localY);
+            localY -= index;
 
-            if (_aboveLineIndex < 0)
+            if (index < 0)
             {
-                _aboveLineIndex = 0;
+                index = 0;
                 localY = 0;
             }
-            else if (_aboveLineIndex >= lines.Length - 1)
+            else if (index >= lines.Length - 1)
             {
-                _aboveLineIndex = lines.Length - 2;
+                index = lines.Length - 2;
                 localY = 1;
             }
 
-            var index = _aboveLineIndex;
             var clamped = Mathf.Clamp01(x);
 
 
