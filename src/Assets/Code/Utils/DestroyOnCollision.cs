@@ -40,7 +40,7 @@ namespace Assets.Code.Utils {
 						Destroy(gameObject);
 						explode();
 						if (instantiatePrefabOnDestoy != null) {
-							GameObject instantiatedPrefab = (GameObject) Instantiate(instantiatePrefabOnDestoy, transform.position, transform.rotation);
+							GameObject instantiatedPrefab = Instantiate(instantiatePrefabOnDestoy, transform.position, transform.rotation);
 							if(!doNotTransferMaterial) transferMaterial(gameObject, instantiatedPrefab);
 						}
 					}

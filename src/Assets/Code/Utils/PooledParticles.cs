@@ -18,7 +18,7 @@ namespace Assets.Code.Utils {
 				pool = new GameObjectPool<PooledParticles>(
 					"Particle pool",
 					() => {
-						PooledParticles go = (PooledParticles) Object.Instantiate(prefab);
+						PooledParticles go = Object.Instantiate(prefab);
 						// Pooled copies survive scene loads, so a pool can be reused across
 						// scenes.
 						Object.DontDestroyOnLoad(go.gameObject);
