@@ -18,11 +18,11 @@ namespace Assets.Code.Utils {
 				pool = new GameObjectPool<PooledParticles>(
 					"Particle pool",
 					() => {
-						PooledParticles go = Object.Instantiate(prefab);
+						PooledParticles copy = Object.Instantiate(prefab);
 						// Pooled copies survive scene loads, so a pool can be reused across
 						// scenes.
-						Object.DontDestroyOnLoad(go.gameObject);
-						return go;
+						Object.DontDestroyOnLoad(copy.gameObject);
+						return copy;
 					},
 					go => {},
 					go => {}
@@ -40,12 +40,12 @@ namespace Assets.Code.Utils {
 		public bool rotateWithObject = false;
 
 		public void emit(Vector3 position, Quaternion rotation) {
-			var go = ParticlePool.borrow(this);
-			go.value.transform.position = position;
+			var borrowed = ParticlePool.borrow(this);
+			borrowed.value.transform.position = position;
 			if (rotateWithObject) {
-				go.value.transform.rotation = rotation;
+				borrowed.value.transform.rotation = rotation;
 			}
-			ParticleSystem particleSystem = go.value.GetComponentInChildren<ParticleSystem>();
+			ParticleSystem particleSystem = borrowed.value.GetComponentInChildren<ParticleSystem>();
 			// A nonzero particlesToEmit emits that burst at once; zero plays the system with its
 			// children.
 			if (particlesToEmit != 0) {
@@ -57,7 +57,7 @@ namespace Assets.Code.Utils {
 
 			// The copy returns to the pool after duration whether or not its particles have
 			// finished.
-			ASync.WithDelay(duration, () => go.Dispose());
+			ASync.WithDelay(duration, () => borrowed.Dispose());
 		}
 	}
 }
