@@ -14,7 +14,7 @@ namespace Assets.Code.Utils {
 		public float explosionStrength;
 		public float explosionDistance;
 		public float delay = 1;
-		public LayerMask mask = 1 << 18;
+		public LayerMask mask = 1 << Layer.TERRAIN;
 		bool exploded;
 
 		void OnEnable() {

@@ -10,7 +10,7 @@ namespace Assets.Code.Utils {
 		public float delay = 1;
 
 		void OnCollisionEnter2D(Collision2D collision) {
-			if(collision.gameObject.layer == 18)
+			if(collision.gameObject.layer == Layer.TERRAIN)
 				ASync.WithDelayFixedUpdate(
 					gameObject, delay,
 					() => {

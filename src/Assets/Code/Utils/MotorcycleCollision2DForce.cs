@@ -19,7 +19,7 @@ namespace Assets.Code.Utils {
 
 		public void FixedUpdate() {
 			var velocity = body.velocity;
-			var touching = body.IsTouchingLayers(1 << 18);
+			var touching = body.IsTouchingLayers(1 << Layer.TERRAIN);
 			if (active | touching) {
 				active = false;
 				var delta = velocity - previousVelocity;

@@ -16,7 +16,7 @@ namespace Assets.Code.Utils {
 
             if (Time.time - lastTrigger < cooldown) return;
 
-            if (collision.gameObject.layer == 9 || collision.gameObject.layer == 8 ) {
+            if (collision.gameObject.layer == Layer.BODY || collision.gameObject.layer == Layer.WHEEL ) {
                 lastTrigger = Time.time;
                 ObroVia.instance.analytics.Event("Custom trigger", action, label);
             }
@@ -39,7 +39,7 @@ namespace Assets.Code.Utils {
             if (logDebugStatements && Log.isDebug) Log.rdebug(string.Format("{0}: TriggerEnter2D({1}", name, collision));
 
             if (behaviour == null) return;
-            if (collision.gameObject.layer == 9 || collision.gameObject.layer == 8 ) {
+            if (collision.gameObject.layer == Layer.BODY || collision.gameObject.layer == Layer.WHEEL ) {
                 if (logDebugStatements && Log.isDebug) Log.rdebug(string.Format("{0}: {1} enabled = {2} -> {3}", name, behaviour, behaviour.enabled, enable));
                 behaviour.enabled = enable;
             }
@@ -60,7 +60,7 @@ namespace Assets.Code.Utils {
         internal void OnTriggerEnter2D(Collider2D collision) {
 
             if (collision.gameObject == null) return;
-            if (collision.gameObject.layer == 9 || collision.gameObject.layer == 8 ) {
+            if (collision.gameObject.layer == Layer.BODY || collision.gameObject.layer == Layer.WHEEL ) {
                 if (go != null) go.SetActive(enable);
             }
         }
@@ -82,7 +82,7 @@ namespace Assets.Code.Utils {
 
             if (Time.time - lastTrigger < cooldown) return;
 
-            if (collision.gameObject.layer == 9 || collision.gameObject.layer == 8 ) {
+            if (collision.gameObject.layer == Layer.BODY || collision.gameObject.layer == Layer.WHEEL ) {
                 lastTrigger = Time.time;
                 var behaviours = behaviour.GetComponents<MonoBehaviour>();
                 foreach (var b in behaviours) {
@@ -106,9 +106,9 @@ namespace Assets.Code.Utils {
             var body = collision.rigidbody;
 
             var go = collision.gameObject;
-            bool isCar = go.layer == 9;
+            bool isCar = go.layer == Layer.BODY;
 
-            bool isCarMesh = go.layer == 8;
+            bool isCarMesh = go.layer == Layer.WHEEL;
             if (isCarMesh) {
                 if (!findCarBody(ref go)) return;
                 body = go.GetComponent<Rigidbody2D>();
@@ -127,7 +127,7 @@ namespace Assets.Code.Utils {
 
         private static bool findCarBody(ref GameObject go) {
             for (GameObject g = go; g != null; g = g.transform.parent != null ? g.transform.parent.gameObject : null) {
-                if (g.layer == 9) {
+                if (g.layer == Layer.BODY) {
                     go = g;
                     return true;
                 }
@@ -147,9 +147,9 @@ namespace Assets.Code.Utils {
 
             if (Time.time - lastTrigger < cooldown) return;
 
-            bool isCar = collision.gameObject.layer == 9;
+            bool isCar = collision.gameObject.layer == Layer.BODY;
             if (!onlyCarBody || isCar) {
-                if (isCar ||collision.gameObject.layer == 8 ) Code.Screens.PlayScreen.instance.gotForce();
+                if (isCar ||collision.gameObject.layer == Layer.WHEEL ) Code.Screens.PlayScreen.instance.gotForce();
                 lastTrigger = Time.time;
                 if (!collision.attachedRigidbody) return;
                 collision.attachedRigidbody.AddForce(force, ForceMode2D.Impulse);
@@ -171,7 +171,7 @@ namespace Assets.Code.Utils {
             if (Time.time - lastTrigger < cooldown) return;
             int layer = collision.gameObject.layer;
             if ((1 << layer & layerMask) != 0) {
-                if ( layer == 9 || layer== 8) Code.Screens.PlayScreen.instance.gotForce();
+                if ( layer == Layer.BODY || layer== Layer.WHEEL) Code.Screens.PlayScreen.instance.gotForce();
                     lastTrigger = Time.time;
                 collision.attachedRigidbody.AddForce(force, ForceMode2D.Impulse);
                 if (torque != 0) collision.attachedRigidbody.AddTorque(torque, ForceMode2D.Impulse);
@@ -191,7 +191,7 @@ namespace Assets.Code.Utils {
             if (Time.time - lastTrigger < cooldown) return;
             int layer = collision.gameObject.layer;
             if (collision.CompareTag(tag)) {
-                if ( layer == 9 || layer==8) Code.Screens.PlayScreen.instance.gotForce();
+                if ( layer == Layer.BODY || layer==Layer.WHEEL) Code.Screens.PlayScreen.instance.gotForce();
                 lastTrigger = Time.time;
                 collision.attachedRigidbody.AddForce(force, ForceMode2D.Impulse);
                 if (torque != 0) collision.attachedRigidbody.AddTorque(torque, ForceMode2D.Impulse);
@@ -209,7 +209,7 @@ namespace Assets.Code.Utils {
             if (onTrigger == null) return;
             if (onlyOnce && triggered) return;
 
-            if (collision.gameObject.layer == 9) {
+            if (collision.gameObject.layer == Layer.BODY) {
                 triggered = true;
                 onTrigger.Invoke();
             }
@@ -245,9 +245,9 @@ namespace Assets.Code.Utils {
 
             if (Time.time - lastTrigger < cooldown) return;
 
-            bool isCar = collision.gameObject.layer == 9;
+            bool isCar = collision.gameObject.layer == Layer.BODY;
             if (!onlyCarBody || isCar) {
-                if (isCar || collision.gameObject.layer == 8 ) Code.Screens.PlayScreen.instance.gotForce();
+                if (isCar || collision.gameObject.layer == Layer.WHEEL ) Code.Screens.PlayScreen.instance.gotForce();
                 lastTrigger = Time.time;
                 collision.attachedRigidbody.velocity = velocity;
             }
