@@ -155,10 +155,10 @@ namespace Assets.Code.Utils
         private float getY(Vector3 point)
         {
             point += transform.position;
-            var localPoint = (Vector2) (point + Vector3.up * raycastOffset);
-            var localEndpoint = localPoint - Vector2.up * raycastLength;
+            var worldPoint = (Vector2) (point + Vector3.up * raycastOffset);
+            var worldEndpoint = worldPoint - Vector2.up * raycastLength;
 
-            var intervalDir = (localEndpoint - localPoint).normalized / 100f;
+            var intervalDir = (worldEndpoint - worldPoint).normalized / 100f;
 
             int passThroughMask = 16;
 
@@ -166,12 +166,12 @@ namespace Assets.Code.Utils
 
             while (true)
             {
-                if ((localEndpoint - localPoint).sqrMagnitude < 0.001f) break;
+                if ((worldEndpoint - worldPoint).sqrMagnitude < 0.001f) break;
 
-                var hit = Physics2D.Linecast(localPoint + intervalDir, localEndpoint, passThroughMask);
+                var hit = Physics2D.Linecast(worldPoint + intervalDir, worldEndpoint, passThroughMask);
                 if (hit.collider == null) break;
-                localPoint = hit.point;
-                if (Physics2D.OverlapPoint(localPoint - intervalDir, passThroughMask) == null) result = localPoint.y;
+                worldPoint = hit.point;
+                if (Physics2D.OverlapPoint(worldPoint - intervalDir, passThroughMask) == null) result = worldPoint.y;
             }
 
             return result - transformY;
