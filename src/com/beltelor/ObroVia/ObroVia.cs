@@ -232,7 +232,7 @@ namespace com.beltelor.ObroVia {
       if (DConsole.enabled) {
         var reg = DConsole.instance.registrarFor(nameof(ObroVia));
         reg.register("App Version", () => appVersion);
-        reg.register("LORVARELConfig Version", () => 20);
+        reg.register("LORVARELConfig Version", () => LORVARELConfig.version);
         reg.register("Analytics ID", () => analyticsClientId);
         reg.register(
           "Geocoding result", () => configuration.pureValue.flatMap(c => c.geocodeResult)
