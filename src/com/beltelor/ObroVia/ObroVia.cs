@@ -194,20 +194,17 @@ namespace com.beltelor.ObroVia {
           var disableSound = RxRef.a(false);
           foreach (var b in AdNetworkProviderHelpers.bools)
           {
-            var b1 = b;
-            reg.register($"game sound={!b}", () => disableSound.value = b1);
+            reg.register($"game sound={!b}", () => disableSound.value = b);
           }
           var disableUiInput = RxRef.a(false);
           foreach (var b in AdNetworkProviderHelpers.bools)
           {
-            var b1 = b;
-            reg.register($"ui input={!b}", () => disableUiInput.value = b1);
+            reg.register($"ui input={!b}", () => disableUiInput.value = b);
           }
           var dConsoleShowSpinner = RxRef.a(false);
           foreach (var b in AdNetworkProviderHelpers.bools)
           {
-            var b1 = b;
-            reg.register($"show spinner={b}", () => dConsoleShowSpinner.value = b1);
+            reg.register($"show spinner={b}", () => dConsoleShowSpinner.value = b);
           }
           var signals = new AdNetworkSignals(disableUiInput, disableSound);
           return F.t<AdNetworkSignals, IRxVal<bool>>(signals, dConsoleShowSpinner.toVal());
