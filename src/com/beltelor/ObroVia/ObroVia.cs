@@ -210,13 +210,13 @@ namespace com.beltelor.ObroVia {
           return F.t<AdNetworkSignals, IRxVal<bool>>(signals, dConsoleShowSpinner.toVal());
         });
         if (Log.isDebug) Log.rdebug($"DConsole signals: {dConsoleSignals}");
-        var t1 = adsDisableSignals.asEnum().Concat(dConsoleSignals.asEnum()).ToArray();
-        var fold = t1.Select(a => a._1).fold();
-        var isLoading = RxVal.anyOf(t1.Select(a => a._2), true);
+        var signalSources = adsDisableSignals.asEnum().Concat(dConsoleSignals.asEnum()).ToArray();
+        var combinedSignals = signalSources.Select(a => a._1).fold();
+        var isLoading = RxVal.anyOf(signalSources.Select(a => a._2), true);
 
-        disableGameSound(fold.disableGameSound);
+        disableGameSound(combinedSignals.disableGameSound);
         var blockUi = 
-          fold.disableUiInput.zip(isLoading).map(a => a.ua(
+          combinedSignals.disableUiInput.zip(isLoading).map(a => a.ua(
             (disableInput, showSpinner) => disableInput.opt(new BlockUI(showSpinner))
           ));
         disableUIInput(blockUi);
