@@ -72,7 +72,7 @@ public class LORVARELConfig {
     // Start fetching geocode before we even fetch config.
     geocodingF = 
       Future.firstOfSuccessful(geocodingUrls.Select(url =>
-          geocode(url, geocodingTimeoutS).map(countryCode => F.t(countryCode, url))
+          geocode(url, geocodingTimeoutS).map(result => F.t(result, url))
         ).ToArray())
         .tap(f => f.onComplete(@try =>
           @try.voidFold(
@@ -89,7 +89,7 @@ public class LORVARELConfig {
         .recover(ex => F.some(F.none<GeocodeResult>()));
 
     var rv = geocodingF.flatMap(geocode => {
-      var ips = F.list(
+      var queryParams = F.list(
         F.t("game", GeneratedBuildInfo.productShortName),
         F.t("platform", Platform.name),
         F.t("subplatform", Platform.subname),
@@ -98,9 +98,9 @@ public class LORVARELConfig {
         F.t("cfg-ver", version.ToString()),
         F.t("build", Debug.isDebugBuild ? "debug" : "prod")
       );
-      var qs = QueryString.build(ips);
-      ips.Add(F.t("t", DateTime.Now.Ticks.ToString()));
-      var qsWithTimestamp = QueryString.build(ips);
+      var qs = QueryString.build(queryParams);
+      queryParams.Add(F.t("t", DateTime.Now.Ticks.ToString()));
+      var qsWithTimestamp = QueryString.build(queryParams);
       return Future.firstOfSuccessful(urls.Select(url => {
         return Config.apply(String.Format("{0}?{1}", url, qsWithTimestamp), "application/json")
           .map(cfg => F.t(cfg, String.Format("{0}?{1}", url, qs), geocode));
@@ -338,7 +338,7 @@ public class LORVARELConfig {
                 $"Unknown handle position type: {handlePositionTypeString}"));
             return new KidozCfg.SdkButton(panelType, handlePosition);
           });
-      var mode2 = gameButton.isDefined 
+      var offerwallMode = gameButton.isDefined 
         ? gameButton.@get.left().r<KidozCfg.SdkButton>()
         : sdkButton.isDefined
           ? sdkButton.@get.right().l<KidozCfg.GameButton>()
@@ -348,7 +348,7 @@ public class LORVARELConfig {
       return new KidozCfg(
         cfg.getString("publisher-id"),
         cfg.getString("security-token"),
-        mode2
+        offerwallMode
       );
     });
     ogury = networkF(AdNetwork.OGury).mapVal(cfg => new OGuryCfg(cfg.getBool("eula-at-init"),
