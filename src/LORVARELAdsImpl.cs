@@ -388,7 +388,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
         Fn<Future<Option<AdNetwork>>> next = () => tryDifferentNetworksFuture(
           tried, testedNetworks, maxTries, networks, purpose, tryFn, log, analytics
         );
-        var future = tryFn(network)
+        return tryFn(network)
           .flatMap(shown => {
             if (shown) {
               analytics.Event($"ad-{purpose}", "show", AdNetworkNames.name(network));
@@ -402,7 +402,6 @@ public partial class LorvarelAdsImpl : LORVARELAds {
             log.error($"While selecting ad network {network} for {purpose}", ex);
             return F.some(next());
           });
-        return future;
       }
     );
   }
