@@ -32,8 +32,8 @@ namespace UnityEngine.UI
 			int end = verts.Count;
 			for (int i = 0; i < count; i++)
 			{
-				var radius = angle * i;
-				ApplyShadow(verts, effectColor, start, verts.Count, Mathf.Cos(radius) * effectDistance.x, Mathf.Sin(radius) * effectDistance.y);
+				var copyAngle = angle * i;
+				ApplyShadow(verts, effectColor, start, verts.Count, Mathf.Cos(copyAngle) * effectDistance.x, Mathf.Sin(copyAngle) * effectDistance.y);
 
 				start = end;
 				end = verts.Count;
