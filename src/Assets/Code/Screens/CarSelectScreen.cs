@@ -76,12 +76,12 @@ namespace Assets.Code.Screens
 
             for (var i = 0; i < buttons.Count; i++)
             {
-                var num = startIndex + i;
-                var active = num < itemCount;
+                var carIndex = startIndex + i;
+                var active = carIndex < itemCount;
                 buttons[i].gameObject.SetActive(active);
                 if (active)
                 {
-                    buttons[i].setCar(cars[num]);
+                    buttons[i].setCar(cars[carIndex]);
 
                 }
             }

@@ -43,8 +43,8 @@ namespace Assets.Code.Screens
             pool = new GameObjectPool<Dialog>(
                 "Dialog pool",
                 () => Instantiate(prefab),
-                go => go.input.text = "",
-                go => { }
+                dialog => dialog.input.text = "",
+                dialog => { }
                 );
         }
 
@@ -56,29 +56,29 @@ namespace Assets.Code.Screens
         public static Dialog create(string text, string button1Text = null, ButtonColor button1Color = ButtonColor.ORANGE, string button2Text = null, ButtonColor button2Color = ButtonColor.GREEN, bool closeButton = true, bool instantiateSeparatly = false, bool useInput = false, float width = 600, float height = 350, bool closeOnAnyButton = true)
         {
 
-            var go = pool.borrow();
-            go.transform.SetParent(defaultParent, false);
-            var rect = go.GetComponent<RectTransform>();
+            var dialog = pool.borrow();
+            dialog.transform.SetParent(defaultParent, false);
+            var rect = dialog.GetComponent<RectTransform>();
             rect.sizeDelta = new Vector2(width, height);
             rect.anchoredPosition = Vector3.zero;
-            go.text.text = text;
-            go.closeButton.SetActive(closeButton);
-            go.overlay.SetActive(!instantiateSeparatly);
+            dialog.text.text = text;
+            dialog.closeButton.SetActive(closeButton);
+            dialog.overlay.SetActive(!instantiateSeparatly);
 
-            go.input.gameObject.SetActive(useInput);
-            if(useInput) go.placeHolder.text = "Enter text...";
+            dialog.input.gameObject.SetActive(useInput);
+            if(useInput) dialog.placeHolder.text = "Enter text...";
 
 
-            go.setupButton(go.button1, button1Text, button1Color, closeOnAnyButton);
-            go.setupButton(go.button2, button2Text, button2Color, closeOnAnyButton);
-            go.onClose.subscribe(_ => go.close());
+            dialog.setupButton(dialog.button1, button1Text, button1Color, closeOnAnyButton);
+            dialog.setupButton(dialog.button2, button2Text, button2Color, closeOnAnyButton);
+            dialog.onClose.subscribe(_ => dialog.close());
 
-            go.useAnimation = !instantiateSeparatly;
+            dialog.useAnimation = !instantiateSeparatly;
             
-            if (!instantiateSeparatly) currentDialog = go;
-            go.show();
+            if (!instantiateSeparatly) currentDialog = dialog;
+            dialog.show();
             
-            return go;
+            return dialog;
         }
 
         public IObservable<Unit> onClose

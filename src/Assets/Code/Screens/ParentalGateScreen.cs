@@ -67,9 +67,9 @@ namespace Assets.Code.Screens {
 
       int idx = UnityEngine.Random.Range(0, buttons.Count);
       for (int i = 0; i < buttons.Count; i++) {
-        int num = UnityEngine.Random.Range(10, 100);
-        if (i == idx) num = answer;
-        buttons[i].init(num);
+        int number = UnityEngine.Random.Range(10, 100);
+        if (i == idx) number = answer;
+        buttons[i].init(number);
       }
     }
   }
