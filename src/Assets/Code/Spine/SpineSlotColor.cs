@@ -8,11 +8,11 @@ namespace Assets.Code.Spine {
     public Color color = Color.white;
 
     void Start() {
-      var skeletonAnimation = GetComponent<SkeletonRenderer>();
-      var slot = skeletonAnimation.skeleton.FindSlot(targetSlot);
+      var skeletonRenderer = GetComponent<SkeletonRenderer>();
+      var slot = skeletonRenderer.skeleton.FindSlot(targetSlot);
 
       slot.SetColor(color);
-      skeletonAnimation.LateUpdate();
+      skeletonRenderer.LateUpdate();
     }
   }
 }
