@@ -58,12 +58,10 @@ namespace Assets.Code.Screens {
     }
 
     void randomQuestion() {
-      string text = "";
       int lhs = UnityEngine.Random.Range(5, 10);
       int rhs = 5;
       answer = lhs * rhs;
-      text += lhs + " x " + rhs + " = ?";
-      questionText.text = text;
+      questionText.text = lhs + " x " + rhs + " = ?";
 
       int idx = UnityEngine.Random.Range(0, buttons.Count);
       for (int i = 0; i < buttons.Count; i++) {

@@ -224,8 +224,7 @@ namespace Assets.Code.Screens {
       
       // Init car object.
       car = Instantiate(carPrefab);
-      var tr = car.transform;
-      tr.position = startPos.transform.position.with3(z: some(world.carZ));
+      car.transform.position = startPos.transform.position.with3(z: some(world.carZ));
       
       if (carSprites) {
 				car.addSprites(carSprites);

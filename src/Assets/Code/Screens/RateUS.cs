@@ -49,8 +49,7 @@ namespace Assets.Code.Screens {
       init();
 
       ASync.EveryXSeconds(60, () => {
-        var totalPlayTime = getTotalPlayTime();
-        totalTime.write(totalPlayTime);
+        totalTime.write(getTotalPlayTime());
         return true;
       });
     }
