@@ -72,7 +72,7 @@ namespace Assets.Code.Screens {
       });
       gameObject.SetActive(false);
 
-      mascot.setLayerRecursively(5);
+      mascot.setLayerRecursively(Layer.UI);
       mascot.SetActive(false);
 
       ObroVia.instance.configuration.onSuccess(cfg => {
