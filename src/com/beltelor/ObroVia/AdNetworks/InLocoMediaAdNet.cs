@@ -22,7 +22,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
             options.Call("setLogEnabled", Log.isDebug);
             
             //Initialization
-            var ubee = (AndroidJavaObject) Droid.jc("in.ubee.api.Ubee");
+            var ubee = Droid.jc("in.ubee.api.Ubee");
             ubee.CallStatic("init", AndroidActivity.current, options);
           });
 

@@ -6,7 +6,7 @@ using com.beltelor.LORVARELLib.Android;
 namespace com.beltelor.ObroVia.AdNetworks {
   class InLocoMediaBanner {
     static readonly AndroidJavaObject bannerType = 
-      ((AndroidJavaObject) Droid.jc("in.ubee.api.ads.AdType")).GetStatic<AndroidJavaObject>("SMART_BANNER");
+      Droid.jc("in.ubee.api.ads.AdType").GetStatic<AndroidJavaObject>("SMART_BANNER");
 
     volatile bool _loaded;
     volatile AndroidJavaObject adView;

@@ -5,16 +5,16 @@ namespace com.beltelor.ObroVia.AdNetworks {
     public static readonly AndroidJavaClass klass = new AndroidJavaClass("com.beltelor.inmobi.UnityBridge");
     
     public static void init(string accountId) {
-      ((AndroidJavaObject)klass).CallStatic("init", accountId);
+      klass.CallStatic("init", accountId);
     }
     
     public static string version =>
-      ((AndroidJavaObject)klass).CallStatic<string>("getVersion");
+      klass.CallStatic<string>("getVersion");
 
     public enum LogLevel { NONE, ERROR, DEBUG }
     
     public static void setLogLevel(LogLevel level) {
-      ((AndroidJavaObject)klass).CallStatic("setLogLevel", (int)level);
+      klass.CallStatic("setLogLevel", (int)level);
     }
     
     public enum AgeGroup {
@@ -27,13 +27,13 @@ namespace com.beltelor.ObroVia.AdNetworks {
     }
 
     public static void setAgeGroup(AgeGroup ageGroup) {
-      ((AndroidJavaObject)klass).CallStatic("setAgeGroup", (int)ageGroup);
+      klass.CallStatic("setAgeGroup", (int)ageGroup);
     }
 
     public enum Gender { FEMALE, MALE }
 
     public static void setGender(Gender gender) {
-      ((AndroidJavaObject)klass).CallStatic("setGender", (int)gender);
+      klass.CallStatic("setGender", (int)gender);
     }
   }
 }
