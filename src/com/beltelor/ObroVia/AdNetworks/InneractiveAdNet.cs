@@ -146,13 +146,12 @@ namespace com.beltelor.ObroVia.AdNetworks {
     /// the ad kind so banner and interstitial lines can be told apart.
     /// </summary>
     static void setupBaseDebugListeners(string prefix, InneractiveBaseAdListener listener) {
-      var ifcPrefix = prefix;
-      listener.onLoaded += logger0(NETWORK, $"{ifcPrefix} onLoaded");
-      listener.onDefaultLoaded += logger0(NETWORK, $"{ifcPrefix} onDefaultLoaded");
-      listener.onClick += logger0(NETWORK, $"{ifcPrefix} onClick");
-      listener.onAdWillOpenExternalApp +=logger0(NETWORK, $"{ifcPrefix} onAdWillOpenExternalApp");
-      listener.onInternalBrowserDismissed += logger0(NETWORK, $"{ifcPrefix} onInternalBrowserDismissed");
-      listener.onFailure += logger<InneractiveBridge.ErrorCode>(NETWORK, $"{ifcPrefix} onFailure");
+      listener.onLoaded += logger0(NETWORK, $"{prefix} onLoaded");
+      listener.onDefaultLoaded += logger0(NETWORK, $"{prefix} onDefaultLoaded");
+      listener.onClick += logger0(NETWORK, $"{prefix} onClick");
+      listener.onAdWillOpenExternalApp +=logger0(NETWORK, $"{prefix} onAdWillOpenExternalApp");
+      listener.onInternalBrowserDismissed += logger0(NETWORK, $"{prefix} onInternalBrowserDismissed");
+      listener.onFailure += logger<InneractiveBridge.ErrorCode>(NETWORK, $"{prefix} onFailure");
     }
     static void setupDebugListeners(InneractiveBannerAdListener listener) {
       setupBaseDebugListeners("banner", listener);
