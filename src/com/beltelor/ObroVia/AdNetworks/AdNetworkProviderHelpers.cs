@@ -74,13 +74,13 @@ namespace com.beltelor.ObroVia.AdNetworks {
         public static Action logger0(AdNetwork network, string prefix) { return () => log0(network, prefix); }
 
         public static AdNetworkProvider.Factory<Data>.InitializerData
-            createData<Data>(Data empty) {
-            return new AdNetworkProvider.Factory<Data>.InitializerData(empty, AdNetworkSignals.empty);
+            createData<Data>(Data data) {
+            return new AdNetworkProvider.Factory<Data>.InitializerData(data, AdNetworkSignals.empty);
         }
 
         public static AdNetworkProvider.Factory<Data>.InitializerData
-            createData<Data>(Data empty, AdNetworkSignals signals) {
-            return new AdNetworkProvider.Factory<Data>.InitializerData(empty, signals);
+            createData<Data>(Data data, AdNetworkSignals signals) {
+            return new AdNetworkProvider.Factory<Data>.InitializerData(data, signals);
         }
 
         public static Tpl<IRxVal<bool>, Coroutine> intervalChecker(
