@@ -93,7 +93,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
         data => {
           // The first function handles the game-handled mode and shows the feed view; the second
           // receives the SDK panel config.
-          var maybeCfg = data.cfg.offerwallMode.map(
+          var fns = data.cfg.offerwallMode.map(
             _ => {
               // The feed view is created on the first show, not at init; if creation returns a
               // nonzero status, that show is abandoned and logged.
@@ -127,7 +127,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
             }
           );
 
-          return new LorvarelOfferwall(maybeCfg);
+          return new LorvarelOfferwall(fns);
         }
       );
 
