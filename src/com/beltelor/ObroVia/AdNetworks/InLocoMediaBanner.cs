@@ -8,7 +8,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
     static readonly AndroidJavaObject bannerType = 
       Droid.jc("in.ubee.api.ads.AdType").GetStatic<AndroidJavaObject>("SMART_BANNER");
 
-    volatile bool _loaded;
+    volatile bool initialized;
     volatile AndroidJavaObject adView;
     
     public InLocoMediaBanner(BannerCfg.Type type) {
@@ -23,27 +23,27 @@ namespace com.beltelor.ObroVia.AdNetworks {
         Droid.cjo(Droid.cjo(AndroidActivity.current, "getWindow"), "getDecorView").Call("addView", adView, layoutParams);
 
         this.adView = adView;
-        this._loaded = true;
+        this.initialized = true;
         loadAd();
         onPause();
       });
     }
 
     public void loadAd() {
-      if (_loaded) {
+      if (initialized) {
         AndroidActivity.runOnUI(() => { adView.Call("loadAd"); });
       }
     }
 
     public bool loaded {
       get {
-        if (!_loaded) return false;
+        if (!initialized) return false;
         return Droid.c<bool>(adView, "isLoaded");
       }
     }
 
     public void onPause() {
-      if (!_loaded) return;
+      if (!initialized) return;
       AndroidActivity.runOnUI(() => {
         adView.Call("onPause");
         adView.Call("setVisibility", GONE);
@@ -51,7 +51,7 @@ namespace com.beltelor.ObroVia.AdNetworks {
     }
 
     public void onResume() {
-      if (!_loaded) return;
+      if (!initialized) return;
       AndroidActivity.runOnUI(() => {
         adView.Call("onResume");
         adView.Call("setVisibility", VISIBLE);

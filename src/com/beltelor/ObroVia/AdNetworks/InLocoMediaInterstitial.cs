@@ -5,7 +5,7 @@ using com.beltelor.LORVARELLib.Android;
 namespace com.beltelor.ObroVia.AdNetworks {
   class InLocoMediaInterstitial {
     volatile AndroidJavaObject interstitialAd;
-    public volatile bool loaded;
+    public volatile bool initialized;
     public readonly InLocoMediaInterstitialListener interstitialListener;
 
     public InLocoMediaInterstitial() {
@@ -21,19 +21,19 @@ namespace com.beltelor.ObroVia.AdNetworks {
       interstitialAd.Call("loadAd");
       
       this.interstitialAd = interstitialAd;
-      loaded = true;
+      initialized = true;
     }
 
     public void show() {
-      if (loaded) AndroidActivity.runOnUI(() => interstitialAd.Call("show"));
+      if (initialized) AndroidActivity.runOnUI(() => interstitialAd.Call("show"));
     }
 
     public bool isReady() {
-      return loaded && interstitialListener.loaded;
+      return initialized && interstitialListener.loaded;
     }
 
     public bool hasFailed() {
-      return loaded && interstitialListener.failed;
+      return initialized && interstitialListener.failed;
     }
   }
 
