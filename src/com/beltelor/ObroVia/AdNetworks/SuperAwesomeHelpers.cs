@@ -37,15 +37,15 @@ namespace com.beltelor.ObroVia.AdNetworks {
       SABannerAd.BannerPosition positon, SABannerAd.BannerSize size, SABannerAd.BannerColor color,
       bool parentalGateEnabled
     ) => createAd(network, "banner", placementId, ad => {
-      var go = SABannerAd.createInstance();
-      UnityEngine.Object.DontDestroyOnLoad(go.gameObject);
-      go.setAd(ad);
-      go.position = positon;
-      go.size = size;
-      go.color = color;
-      go.isParentalGateEnabled = parentalGateEnabled;
-      go.adDelegate = withDebugStatements(network, "banner", new SAAdInterfaceDelegateHandler());
-      return go;
+      var banner = SABannerAd.createInstance();
+      UnityEngine.Object.DontDestroyOnLoad(banner.gameObject);
+      banner.setAd(ad);
+      banner.position = positon;
+      banner.size = size;
+      banner.color = color;
+      banner.isParentalGateEnabled = parentalGateEnabled;
+      banner.adDelegate = withDebugStatements(network, "banner", new SAAdInterfaceDelegateHandler());
+      return banner;
     });
 
     public static Future<Option<SAInterstitialAd>> createInterstitial(AdNetwork network, SuperAwesomeCfg cfg) =>
@@ -53,12 +53,12 @@ namespace com.beltelor.ObroVia.AdNetworks {
 
     public static Future<Option<SAInterstitialAd>> createInterstitial(AdNetwork network, int placementId, bool parentalGateEnabled) =>
       createAd(network, "interstitial", placementId, ad => {
-        var go = SAInterstitialAd.createInstance();
-        UnityEngine.Object.DontDestroyOnLoad(go.gameObject);
-        go.setAd(ad);
-        go.adDelegate = withDebugStatements(network, "interstitial", new SAAdInterfaceDelegateHandler());
-        go.isParentalGateEnabled = parentalGateEnabled;
-        return go;
+        var interstitial = SAInterstitialAd.createInstance();
+        UnityEngine.Object.DontDestroyOnLoad(interstitial.gameObject);
+        interstitial.setAd(ad);
+        interstitial.adDelegate = withDebugStatements(network, "interstitial", new SAAdInterfaceDelegateHandler());
+        interstitial.isParentalGateEnabled = parentalGateEnabled;
+        return interstitial;
       });
 
     public static Future<Option<SAVideoAd>> createVideo(AdNetwork network, SuperAwesomeCfg cfg) =>
@@ -66,13 +66,13 @@ namespace com.beltelor.ObroVia.AdNetworks {
 
     public static Future<Option<SAVideoAd>> createVideo(AdNetwork network, int placementId, bool parentalGateEnabled) =>
       createAd(network, "video", placementId, ad => {
-        var go = SAVideoAd.createInstance();
-        UnityEngine.Object.DontDestroyOnLoad(go.gameObject);
-        go.setAd(ad);
-        go.adDelegate = withDebugStatements(network, "video", new SAAdInterfaceDelegateHandler());
-        go.videoAdDelegate = withDebugStatements(network, new SAVideoAdInterfaceDelegateHandler());
-        go.isParentalGateEnabled = parentalGateEnabled;
-        return go;
+        var video = SAVideoAd.createInstance();
+        UnityEngine.Object.DontDestroyOnLoad(video.gameObject);
+        video.setAd(ad);
+        video.adDelegate = withDebugStatements(network, "video", new SAAdInterfaceDelegateHandler());
+        video.videoAdDelegate = withDebugStatements(network, new SAVideoAdInterfaceDelegateHandler());
+        video.isParentalGateEnabled = parentalGateEnabled;
+        return video;
       });
 
     public static Future<Option<A>> createAd<A>(AdNetwork network, string type, int placementId, Fn<SAAd, A> createAd) =>
