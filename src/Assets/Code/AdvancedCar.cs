@@ -241,7 +241,7 @@ namespace Assets.Code {
             hingeJoints = gameObject.GetComponentsInChildren<HingeJoint2D>().Where(c => c.useMotor).ToArray();
             
             var allRigidbodies = gameObject.GetComponentsInChildren<Rigidbody2D>();
-            wheels = allRigidbodies.Where(b => b.gameObject.layer == 8 || b.gameObject.layer == 17).ToArray();
+            wheels = allRigidbodies.Where(b => b.gameObject.layer == Layer.WHEEL || b.gameObject.layer == Layer.ENEMY_WHEEL).ToArray();
             var wheelsObs = joinObs(wheels.Select(b => b.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay).ToArray());
             if (isMotorcycle) {
                 if (realPlayer) {
@@ -254,9 +254,9 @@ namespace Assets.Code {
                             .subscribe(c => {
                                 if (!c.gameObject) return;
                                 switch (c.gameObject.layer) {
-                                    case 9:
-                                    case 8:
-                                    case 15:
+                                    case Layer.BODY:
+                                    case Layer.WHEEL:
+                                    case Layer.BIKER_CAGE:
                                         break;
                                     default:
                                         framesSinceHeadCollision = 0;

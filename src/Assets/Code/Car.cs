@@ -212,10 +212,8 @@ namespace Assets.Code {
         select c
       ).ToArray();
       var rigids = gameObject.GetComponentsInChildren<Rigidbody2D>();
-      const int firstWheelLayer = 8;
-      const int lastWheelLayer = 17;
       wheels = rigids.Where(b => 
-        b.gameObject.layer == firstWheelLayer || b.gameObject.layer == lastWheelLayer
+        b.gameObject.layer == Layer.WHEEL || b.gameObject.layer == Layer.ENEMY_WHEEL
       ).ToArray();
 
       // Keep track of last wheel collision, so if wheels are no longer rotating
@@ -233,7 +231,7 @@ namespace Assets.Code {
       if (isMotorcycle) {
         mudParticles = gameObject.getComponentInChildren<ParticleSystem>(true);
         leftWheelJoint.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay.subscribe(c => {
-          if (c.gameObject.layer == 18) doMud = true;
+          if (c.gameObject.layer == Layer.TERRAIN) doMud = true;
         });
 
         if (realPlayer) {

@@ -30,7 +30,7 @@ namespace Assets.Code
             if (car != null) Destroy(car.gameObject);
             car = Instantiate(carPrefab);
             car.transform.SetParent(transform, false);
-            car.gameObject.setLayerRecursively(5);
+            car.gameObject.setLayerRecursively(Layer.UI);
             // Example: iconScaleFactor 0.5 gives a uniform local scale of 15.
             car.transform.localScale = (Vector3.one * 30) * car.iconScaleFactor;
 

@@ -21,7 +21,7 @@ namespace Assets.Code {
     void Start() {
       var terrains = FindObjectsOfType<Ferr2DT_PathTerrain>();
       foreach (var terrain in terrains) {
-        if (terrain.gameObject.layer == 0) terrain.gameObject.layer = 18;
+        if (terrain.gameObject.layer == Layer.DEFAULT) terrain.gameObject.layer = Layer.TERRAIN;
         if (!terrain.createCollider) continue;
         var terrainRot = terrain.transform.localRotation.eulerAngles;
         if (terrainRot.x != 0 || terrainRot.y != 0) {

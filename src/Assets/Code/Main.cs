@@ -581,7 +581,7 @@ namespace Assets.Code {
 								menuTerrain.gameObject.SetActive(s.useBackground);
 								if (s.useBackground) screens.play.camera.transform.position = new Vector3(0, 0, -20);
 
-								screens.play.camera.cullingMask = s.useBackground ? 1 << 10 : defaultCullingMask;
+								screens.play.camera.cullingMask = s.useBackground ? 1 << Layer.MENU : defaultCullingMask;
 
 								if (!(s is PlayScreen)) loadState = LoadState.MENU;
 						};

@@ -145,7 +145,7 @@ namespace Assets.Code {
 
         car.transform.position = carStartPos.position;
         car.transform.localScale = UnityEngine.Vector3.one * carScale;
-        car.gameObject.setLayerRecursively(5);
+        car.gameObject.setLayerRecursively(Layer.UI);
         var sprs = car.GetComponentsInChildren<SpriteRenderer>();
         foreach (var spr in sprs) {
           spr.sharedMaterial = carMaterial;

@@ -51,7 +51,7 @@ namespace Assets.Code.Firefighters
                     scale.x *= -1;
                     transform.localScale = scale;
 
-                    gameObject.setLayerRecursively(16);
+                    gameObject.setLayerRecursively(Layer.ENEMY);
                     break;
                 }
             }
