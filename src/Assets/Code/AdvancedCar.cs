@@ -26,7 +26,7 @@ namespace Assets.Code {
         [SerializeField] private float tiltStrength = 1;
         [SerializeField] private float maxTiltSpeed = 1;
 
-        [NonSerialized] public int lastWheelCollision;
+        [NonSerialized] public int framesSinceWheelCollision;
         [NonSerialized] public int framesSinceHeadCollision;
 
         private bool flippedOver;
@@ -137,12 +137,12 @@ namespace Assets.Code {
                 lastMoveTime = Time.time;
             }
             
-            if (flippedOver && Time.time - Math.Max(Time.time - lastWheelCollision * Time.fixedDeltaTime, lastMoveTime) > cantMoveDelaySeconds) {
+            if (flippedOver && Time.time - Math.Max(Time.time - framesSinceWheelCollision * Time.fixedDeltaTime, lastMoveTime) > cantMoveDelaySeconds) {
                 //won't be able to move
                 this.lost = true;
             }
 
-            bool inAir = lastWheelCollision >= 3 && framesSinceHeadCollision >= 2;
+            bool inAir = framesSinceWheelCollision >= 3 && framesSinceHeadCollision >= 2;
 
             //calculate quadrant
             int quadrant = 0;
@@ -233,7 +233,7 @@ namespace Assets.Code {
 
             framesSinceWheelLeftCollision ++;
             framesSinceWheelRightCollision ++;
-            lastWheelCollision ++;
+            framesSinceWheelCollision ++;
             framesSinceHeadCollision ++;
         }
 
@@ -268,7 +268,7 @@ namespace Assets.Code {
                 }
             }
 
-            wheelsObs.subscribe(_ => lastWheelCollision = 0);
+            wheelsObs.subscribe(_ => framesSinceWheelCollision = 0);
             leftWheel.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay.subscribe(_ => framesSinceWheelLeftCollision = 0);
             rightWheel.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay.subscribe(_ => framesSinceWheelRightCollision = 0);
 

@@ -102,8 +102,8 @@ namespace Assets.Code {
                     collision2DObs.collisionEnter.subscribe(collisions.push);
                     collision2DObs.collisionEnterStay.subscribe(onWheelTouch);
                 }
-                var colout = body.gameObject.EnsureComponent<Collision2DObs>();
-                colout.collisionEnter.subscribe(collisions.push);
+                var bodyCollisionObs = body.gameObject.EnsureComponent<Collision2DObs>();
+                bodyCollisionObs.collisionEnter.subscribe(collisions.push);
             }
 
             updatePhysics(false);

@@ -235,8 +235,8 @@ namespace Assets.Code {
         });
 
         if (realPlayer) {
-          foreach (var _wheel in rigids) {
-            var collider = _wheel.gameObject.EnsureComponent<MotorcycleCollision2DForce>();
+          foreach (var rigid in rigids) {
+            var collider = rigid.gameObject.EnsureComponent<MotorcycleCollision2DForce>();
             collider.collisionForce.subscribe(collisionForcesWithTerrain.push);
           }
         }
