@@ -61,7 +61,7 @@ namespace Assets.Code
 
             if (cargoPrefab != null) {
                 // The cargo is a separate, unparented object that starts at the body's pose.
-                cargo = Instantiate(cargoPrefab, car.body.transform.position, car.body.transform.rotation) as Rigidbody2D;
+                cargo = Instantiate(cargoPrefab, car.body.transform.position, car.body.transform.rotation);
             }
 
             if (customAudio) {

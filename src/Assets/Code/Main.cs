@@ -560,8 +560,7 @@ namespace Assets.Code {
 
 										ads.offerwall.pureValue.flatMap(a => a)
 										   .each(ow => {
-											   var sdkfns = ow.fns;
-											   sdkfns.voidFold(
+											   ow.fns.voidFold(
 													   _ => offerwall.gameObject.SetActive(showOfferwallButton),
 													   sdk => sdk.setEnabled(showOfferwallButton)
 											   );
